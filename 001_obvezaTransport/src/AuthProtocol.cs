@@ -1,0 +1,10 @@
+namespace obveza.Transport
+{
+    public enum AuthProtocol
+    {
+        /// <summary>
+        /// Protocol used to authenticate.
+        /// </summary>
+        Telnet, HTTP
+    }
+}

@@ -1,0 +1,11 @@
+namespace obveza.Transport
+{
+
+    /// <summary>
+    /// Протокол передачи данных при работе через ОТП
+    /// </summary>
+    public enum Protocol
+    {
+        HTTP, MQ
+    }
+}

@@ -1,0 +1,9 @@
+using System.Drawing;
+
+namespace obveza.Tools
+{
+    public static class ApplicationIcon
+    {
+        public static Icon Icon { get; set; }
+    }
+}
