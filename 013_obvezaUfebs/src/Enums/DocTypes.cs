@@ -146,6 +146,14 @@ namespace obveza.Ufebs.Enums
         TckSnd = 3002,
         TckRcv = 3003,
         TckAcp = 3004,
-        Info = 4001
+        Info = 4001,
+        // Other parts' names for the values above.
+        Undefined = Unknown,
+        notux = Unknown,
+        PacketED = Packet,
+        SED = SigEnvelope,
+        msg0502002 = SigEnvelope,
+        Soap = SoapEnvelope,
+        msg0501002 = SoapEnvelope
     }
 }
