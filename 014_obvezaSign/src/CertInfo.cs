@@ -1,5 +1,5 @@
 using System;
-using Validata.PKI;
+using obveza.Vcpia2;
 
 namespace obveza.Sign
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace obveza.Sign
@@ -70,12 +71,17 @@ namespace obveza.Sign
             this.cboxProfiles.DropDownStyle = ComboBoxStyle.DropDownList;
             this.cboxProfiles.FormattingEnabled = true;
             resources.ApplyResources(this.cboxProfiles, "cboxProfiles");
+            // Sizes and positions are set here: the form resources hold only the texts.
+            this.cboxProfiles.Location = new Point(12, 28);
+            this.cboxProfiles.Size = new Size(300, 21);
             this.cboxProfiles.Name = "cboxProfiles";
             // 
             // butOk
             // 
             this.butOk.DialogResult = DialogResult.OK;
             resources.ApplyResources(this.butOk, "butOk");
+            this.butOk.Location = new Point(156, 62);
+            this.butOk.Size = new Size(75, 23);
             this.butOk.Name = "butOk";
             this.butOk.UseVisualStyleBackColor = true;
             // 
@@ -83,17 +89,22 @@ namespace obveza.Sign
             // 
             this.butCancel.DialogResult = DialogResult.Cancel;
             resources.ApplyResources(this.butCancel, "butCancel");
+            this.butCancel.Location = new Point(237, 62);
+            this.butCancel.Size = new Size(75, 23);
             this.butCancel.Name = "butCancel";
             this.butCancel.UseVisualStyleBackColor = true;
             // 
             // label1
             // 
             resources.ApplyResources(this.label1, "label1");
+            this.label1.AutoSize = true;
+            this.label1.Location = new Point(12, 9);
             this.label1.Name = "label1";
             // 
             // ChooseProfile
             // 
             resources.ApplyResources(this, "$this");
+            this.ClientSize = new Size(324, 97);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.Controls.Add(this.label1);
             this.Controls.Add(this.butCancel);

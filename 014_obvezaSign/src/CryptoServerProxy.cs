@@ -1,7 +1,7 @@
 using System;
 using System.Net.Sockets;
 
-using Validata.PKI;
+using obveza.Vcpia2;
 
 namespace obveza.Sign
 {

@@ -1,5 +1,5 @@
 using System.IO;
-using Validata.PKI;
+using obveza.Vcpia2;
 
 namespace obveza.Sign
 {

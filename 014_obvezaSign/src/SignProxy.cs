@@ -1,5 +1,5 @@
 using System.Collections.Concurrent;
-using Validata.PKI;
+using obveza.Vcpia2;
 
 namespace obveza.Sign
 {
@@ -168,7 +168,7 @@ namespace obveza.Sign
                     throw new System.ArgumentNullException(nameof(data));
                 }
 
-                sign = vo.SignMemory(_signParameters, data);
+                sign = vo.SignMemory(_signParameters, data, null);
             }
             catch (VcertException ex)
             {

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using Validata.PKI;
+using obveza.Vcpia2;
 
 namespace obveza.Sign
 {

@@ -16,6 +16,7 @@ namespace obveza.Vcpia2
     {
         #region Decrypt operations
 
+#if VCERT_FULL // not reached by any job; needs types no file defines (README)
         /// <summary>
         /// Decrypt data from memory and return its content in byte array
         /// </summary>
@@ -224,6 +225,7 @@ namespace obveza.Vcpia2
 
             return retCode;
         }
+#endif
 
         #endregion
         #region FindCertificates
@@ -433,6 +435,7 @@ namespace obveza.Vcpia2
             return (retCode == 0);
         }
 
+#if VCERT_FULL // not reached by any job; needs types no file defines (README)
         /// <summary>
         /// Sign and encrypt supplied data from memory
         /// </summary>
@@ -674,6 +677,7 @@ namespace obveza.Vcpia2
 
             return (retCode == 0);
         }
+#endif
         #endregion
         #region Detached signatures operations
         /// <summary>

@@ -9,6 +9,7 @@ namespace obveza.Vcpia2
     /// </summary>
     public partial class VcertObject
     {
+#if VCERT_FULL // not reached by any job; needs types no file defines (README)
         /// <summary>
         /// Import to store from memory.
         /// </summary>
@@ -724,6 +725,7 @@ namespace obveza.Vcpia2
                 VcertInterop.VCERT_OcspFreeVerifyResult(_contextHandle, ref result);
             }
         }
+#endif
 
         /// <summary>
         /// Process data in stream.
@@ -827,6 +829,7 @@ namespace obveza.Vcpia2
             return result;
         }
 
+#if VCERT_FULL // not reached by any job; needs types no file defines (README)
         /// <summary>
         /// Sign stream.
         /// </summary>
@@ -916,6 +919,7 @@ namespace obveza.Vcpia2
 
             return result;
         }
+#endif
 
         /// <summary>
         /// Sign stream.

@@ -118,6 +118,7 @@ namespace obveza.Vcpia2
 
 		#region String
 
+#if VCERT_FULL // not reached by any job; needs types no file defines (README)
 		/// <summary>
 		/// Encrypts one chunk of a stream held in strEncryptContext. Call it repeatedly with the
 		/// same context and set IsLast on the final chunk to get the closing output.
@@ -202,6 +203,7 @@ namespace obveza.Vcpia2
 			}
 			return result;
 		}
+#endif
 
 		public void CmsStrEncryptFile(CmsEncryptParameters Param, string Data, string Ocms)
 		{
@@ -321,6 +323,7 @@ namespace obveza.Vcpia2
 
 		#region String
 
+#if VCERT_FULL // not reached by any job; needs types no file defines (README)
 		/// <summary>
 		/// This streaming decrypt follows the same handle, chunk and joining rules as
 		/// CmsStrEncryptMem, and also passes a decrypt result to the final call.
@@ -396,6 +399,7 @@ namespace obveza.Vcpia2
 			}
 			return result;
 		}
+#endif
 
 		public void CmsStrDecryptFile(CmsDecryptParameters Param, string Icms, string Data)
 		{
@@ -430,6 +434,7 @@ namespace obveza.Vcpia2
 
 		#endregion CMS Decrypt Methods
 
+#if VCERT_FULL // not reached by any job; needs types no file defines (README)
 		#region CMSINF Methods
 
 		#region Binary
@@ -783,5 +788,6 @@ namespace obveza.Vcpia2
 		#endregion Verify
 
 		#endregion >> TSP methods
+#endif
 	}
 }

@@ -39,6 +39,8 @@ namespace obveza.Vcpia2
             AllowAiaCdpUsage = 1024,
             SilentKeyLoad = 2048,
             UseSilentKeyLoad = 2048,
+            // Used by SignProxy for a profile other than "My"; the library's value is not known.
+            initCryptoProfileOverride = 4096,
             InitVerifyCtx = -2147483648,
             UseVerifyContext = -2147483648
         }
@@ -148,6 +150,7 @@ namespace obveza.Vcpia2
 
         #region Methods
 
+#if VCERT_FULL // not reached by any job; needs types no file defines (README)
         /// <summary>
         /// Do timestamping in the stream mode
         /// </summary>
@@ -629,6 +632,7 @@ namespace obveza.Vcpia2
             return resu;
         }
 
+#endif
         /// <summary>
         /// Create profile in registry.  
         /// </summary>
@@ -780,6 +784,7 @@ namespace obveza.Vcpia2
             }
         }
 
+#if VCERT_FULL // not reached by any job; needs types no file defines (README)
         /// <summary>
         ///  Getting cert's info from PKCS#7 blob. 
         /// </summary>
@@ -879,6 +884,7 @@ namespace obveza.Vcpia2
                 VcertInterop.VCERT_FreePkcs7Info(this._contextHandle, ptrpkcs7info);
             }
         }
+#endif
 
         /// <summary>
         /// The function gets an information about the contents of the error stack as a string.

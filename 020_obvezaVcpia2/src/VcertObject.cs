@@ -529,6 +529,7 @@ namespace obveza.Vcpia2
 			return;
 		}
 
+#if VCERT_FULL // not reached by any job; needs types no file defines (README)
 		/// <summary>
 		/// Returns the information about the content saved in CMS-signed PKCS#7 memory.
 		/// </summary>
@@ -583,6 +584,7 @@ namespace obveza.Vcpia2
 				VcertInterop.VCERT_FreeSignedInfoResult(_contextHandle, ref InfoRes);
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Verifies the file using signature file. Returns collection of results for each
@@ -742,6 +744,7 @@ namespace obveza.Vcpia2
 			return err == 0;
 		}
 
+#if VCERT_FULL // not reached by any job; needs types no file defines (README)
 		/// <summary>
 		/// Signs very large data using Hash-then-sign model.
 		/// </summary>
@@ -1013,5 +1016,6 @@ namespace obveza.Vcpia2
 			}
 			return outp;
 		}
+#endif
 	}
 }
