@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Security.Principal;
 using obveza.Tools.Properties;
@@ -16,7 +17,8 @@ namespace obveza.Tools.UserTools
 
         public static List<string> GetUsers()
         {
-            return WindowsUserTools.GetUsers();
+            // Linux has no WinNT:// directory; its accounts come from /etc/passwd.
+            return Environment.OSVersion.Platform == PlatformID.Unix ? LinuxUserTools.GetUsers() : WindowsUserTools.GetUsers();
         }
 
         /// <summary>
