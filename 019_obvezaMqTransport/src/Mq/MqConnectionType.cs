@@ -1,0 +1,12 @@
+namespace obveza.Mq
+{
+    /// <summary>
+    /// Тип подключения к менеджеру очередей.
+    /// </summary>
+    public enum MqConnectionType
+    {
+        HOST,
+        BINDING,
+        QA
+    }
+}
