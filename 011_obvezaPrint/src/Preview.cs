@@ -108,7 +108,7 @@ namespace obveza.Print
             //
             // ilPreview
             //
-            this.ilPreview.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("ilPreview.ImageStream")));
+            for (int i = 0; i < 12; i++) this.ilPreview.Images.Add(new System.Drawing.Bitmap(16, 16)); // пустые заготовки картинок панели
             this.ilPreview.TransparentColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
             this.ilPreview.Images.SetKeyName(0, "");
             this.ilPreview.Images.SetKeyName(1, "");

@@ -36,7 +36,7 @@ namespace obveza.Print
 			// 
 			// ilSelectFragment
 			// 
-			this.ilSelectFragment.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("ilSelectFragment.ImageStream")));
+			for (int i = 0; i < 4; i++) this.ilSelectFragment.Images.Add(new System.Drawing.Bitmap(16, 16)); // пустые заготовки картинок панели
 			this.ilSelectFragment.TransparentColor = System.Drawing.Color.Silver;
 			this.ilSelectFragment.Images.SetKeyName(0, "");
 			this.ilSelectFragment.Images.SetKeyName(1, "");

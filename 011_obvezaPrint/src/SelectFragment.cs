@@ -126,7 +126,7 @@ namespace obveza.Print
 				selectFragment.lvSelectFragment.Items.Clear();
 
 				var td = new CTagDsc();
-				using (var br = new BinaryReader(new FileStream(CPrm.TagFileName, FileMode.Open), Encoding.Default))
+				using (var br = new BinaryReader(new FileStream(CPrm.TagFileName, FileMode.Open), Print.Encoding))
 				{
 					while (td.ReadTag(br) == ErrCodes.E_SUCCESS)
 					{

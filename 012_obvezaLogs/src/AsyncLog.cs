@@ -670,6 +670,12 @@ namespace obveza.Logs
         internal static readonly ILoggger _logger = _defaultLogger;
 
         /// <summary>
+        /// Типы сообщений в написании шлюзов
+        /// </summary>
+        public const LogMsgTypes MSG_ERROR = LogMsgTypes.Error, MSG_FATAL = LogMsgTypes.Error,
+            MSG_INFO = LogMsgTypes.Info, MSG_DEBUG = LogMsgTypes.Trace;
+
+        /// <summary>
         /// блокиратор записи сообщений в протокол
         /// </summary>
         private readonly object _logWriterLock = new object();
@@ -943,7 +949,7 @@ namespace obveza.Logs
                     _sSysLogHost = logs_config.SysLogHost;
                     _iSysLogPort = int.Parse(logs_config.SysLogPort.Trim());
                     _eSysLogProtocol = (logs_config.SysLogProtocol.ToLower().Trim().Equals("tcp")) ?
-                        SysLogSettingsTransport.Tcp : SysLogSettingsTransport.Udp;
+                        SysLogSettingsTransport.TCP : SysLogSettingsTransport.UDP;
 
                     PrintArgs(LogMsgTypes.Info, Logs.Properties.Resource.obvezaLogInitializationCaption + " SysLog",
                         "host: {0}, port: {1}, protocol: {2}",
@@ -1160,7 +1166,7 @@ namespace obveza.Logs
 			catch (Exception ex)
 			{
 				// ошибка в потоке записи лога - есть возможность записать в crash-файл последнюю ошибку
-				PrintCrash("CrashLog", "{0}: {1} - {2}", LogMsgTypes.Error, System.Threading.Thread.CurrentThread.Name,
+				PrintCrash("CrashLog", "{0}: {1} - {2}", LogRecord.Translate(LogMsgTypes.Error), System.Threading.Thread.CurrentThread.Name,
 					Logs.Properties.Resource.obvezaLogProtocolWriteError + ex.ToString());
 			} 
 		}
@@ -1341,7 +1347,7 @@ namespace obveza.Logs
 			if (!bInited)
 			{
                 // т.к. запись в лог-файл не инициализирована - запись в файл сбоев
-                PrintCrash("CrashLog", "{0}: {1} - {2}", type, strAction, strText);
+                PrintCrash("CrashLog", "{0}: {1} - {2}", LogRecord.Translate(type), strAction, strText);
 			}
 		}
 

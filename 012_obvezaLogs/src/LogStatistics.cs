@@ -13,7 +13,7 @@ namespace obveza.Logs
             counts = new Hashtable();
             foreach (var type in Enum.GetValues(typeof(LogMsgTypes)))
             {
-                counts.Add(Enum.GetName(typeof(LogMsgTypes), type), 0);
+                counts[Enum.GetName(typeof(LogMsgTypes), type)] = 0;
             }
         }
 

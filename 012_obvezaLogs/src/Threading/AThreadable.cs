@@ -101,7 +101,7 @@ namespace obveza.Logs.Threading
             // instead.
             if (_thread.ThreadState == ThreadState.Running)
             {
-                throw new ThreadingException(obveza.Logs.Properties.Resources.StillRunningException);
+                throw new ThreadingException(obveza.Logs.Properties.Resource.StillRunningException);
             }
 
             _thread.Start();
@@ -126,7 +126,7 @@ namespace obveza.Logs.Threading
                     _threads.Remove(this);
                     break;
                 default:
-                    throw new ThreadingException(obveza.Logs.Properties.Resources.NotRunningException);
+                    throw new ThreadingException(obveza.Logs.Properties.Resource.NotRunningException);
             }
         }
 
@@ -137,7 +137,7 @@ namespace obveza.Logs.Threading
         {
             if (!_pauseEvent.Reset())
             {
-                throw new ThreadingException(obveza.Logs.Properties.Resources.CantResetPauseEvent);
+                throw new ThreadingException(obveza.Logs.Properties.Resource.CantResetPauseEvent);
             }
         }
 
@@ -148,7 +148,7 @@ namespace obveza.Logs.Threading
         {
             if (!_pauseEvent.Set())
             {
-                throw new ThreadingException(obveza.Logs.Properties.Resources.CantSetPauseEvent);
+                throw new ThreadingException(obveza.Logs.Properties.Resource.CantSetPauseEvent);
             }
         }
 
