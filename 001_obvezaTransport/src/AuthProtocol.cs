@@ -5,6 +5,7 @@ namespace obveza.Transport
         /// <summary>
         /// Protocol used to authenticate.
         /// </summary>
-        Telnet, HTTP
+        Telnet, HTTP,
+        Plain = Telnet
     }
 }

@@ -44,7 +44,7 @@ namespace obveza.Transport
             msg.To = to_address;
             // The status text is chosen by connected; a null ApplicationName leaves just ":
             // <status>".
-            msg.Subject = String.Format(ApplicationName + ": {0}", connected ? Resources.trnsConnectionRefusedStatus : Resources.trnsConnectionLostStatus);
+            msg.Subject = String.Format(ApplicationName + ": {0}", connected ? Resources.svkConnected : Resources.trnsConnectionLostStatus);
             msg.Text = DateTime.Now.ToString() + "\r\n\r\n" + message_text;
             // Sends on a task, so the caller is not blocked. Failures are only logged in
             // sendMessage.

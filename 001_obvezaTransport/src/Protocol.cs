@@ -6,6 +6,7 @@ namespace obveza.Transport
     /// </summary>
     public enum Protocol
     {
-        HTTP, MQ
+        HTTP, MQ,
+        Http = HTTP, Mq = MQ
     }
 }

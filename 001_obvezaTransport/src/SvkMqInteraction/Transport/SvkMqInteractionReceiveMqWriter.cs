@@ -11,7 +11,7 @@ namespace obveza.Transport.SvkMqInteraction.Transport
         public SvkMqReader(string uri, SvkConfig svkPrm, AHostReserveList host_reserve_list)
             : base(uri, svkPrm, host_reserve_list)
 		{
-			Connector = new IbmMqTransport.MqConnector();
+			Connector = new MqConnector();
 		}
 	}
 
@@ -23,7 +23,7 @@ namespace obveza.Transport.SvkMqInteraction.Transport
         public SvkMqWriter(string uri, SvkConfig svkPrm, AHostReserveList host_reserve_list)
             : base(uri, svkPrm, host_reserve_list)
 		{
-			Connector = new IbmMqTransport.MqConnector();
+			Connector = new MqConnector();
 		}
 
 		/// <summary>
