@@ -37,7 +37,8 @@ namespace uarm.Common.Tools {
             ErrPO = 1,
             ErrCfg = 2,
             ErrLog = 3,
-            ErrUZP = 4
+            ErrUZP = 4,
+            Success = CodeOK, BadSoftware = ErrPO, BadConfig = ErrCfg, BadPvo = ErrLog, BadUserDefinitions = ErrUZP
         }
 
         public Ed997Enveloper(EventCode event_code) : base(new Ed997XmlFileEncoder(CoiOid, CosOid)) {

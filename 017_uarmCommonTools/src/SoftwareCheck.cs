@@ -16,7 +16,7 @@ namespace uarm.Common.Tools
         public static void Check(bool onlyBin)
         {
             // The reference hashes are loaded fresh on every call.
-            HashMap hm = new HashMap();
+            HashMap hm = new HashMap((string)null);
             hm.Load();
 			
             // Throws GalvafenException at the first problem found. Xsd is checked only when onlyBin is
@@ -37,7 +37,7 @@ namespace uarm.Common.Tools
         public static int Check(PrintDelegate pPrintDelegate)
         {
             printDelegate = pPrintDelegate;
-            var hm = new HashMap();
+            var hm = new HashMap((string)null);
             hm.Load();
 
             int ret = 0;

@@ -23,7 +23,7 @@ namespace uarm.Common.Tools
         public static void Init()
         {
             xss = new XmlSchemaSet();
-            HashMap hm = new HashMap();
+            HashMap hm = new HashMap((string)null);
             hm.Load();
             string[] files = hm.GetNames("Xsd");
             if (files == null) 
@@ -217,7 +217,7 @@ namespace uarm.Common.Tools
 
         /// <summary>
         /// The log is written in finally, so it exists even when validation throws. It is written
-        /// only when at least one line was logged.
+        /// only when at least one line was logged and a log file is named (the gate passes none).
         /// </summary>
         public static void ValidateFile(string fileName, string strLogFileName, bool bStrong)
         {
@@ -228,7 +228,7 @@ namespace uarm.Common.Tools
             }
             finally
             {
-                if (ms.Length > 0)
+                if (ms.Length > 0 && strLogFileName != null)
                     File.WriteAllBytes(strLogFileName, ms.ToArray());
             }
         }

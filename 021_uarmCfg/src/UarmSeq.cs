@@ -21,7 +21,10 @@ namespace uarm.Cfg
 				no = Sequence.get(makeFNameSeq(pUic));
 			}
 			if (no > UarmCfg.maxSq())
-				no = Sequence.set(makeFNameSeq(pUic), UarmCfg.minSq());
+			{
+				Sequence.set(makeFNameSeq(pUic), UarmCfg.minSq());
+				no = Sequence.get(makeFNameSeq(pUic));
+			}
 			if (no == 0)
 				throw new ObvezaException("GetNextEDNo: Ошибочен счётчик порядковых номеров ЭC (равен 0)");
 			return no;

@@ -23,6 +23,21 @@ namespace uarm.Cfg
             { InterfaceType.SVK_HTTP, "HTTP"}
         };
 
+        // Combo box lists of the gate page: the client side and the CBR (COI) side.
+        public static readonly IReadOnlyDictionary<InterfaceType, string> ClientInterfaceTypeCollection = new Dictionary<InterfaceType, string>
+        {
+            { InterfaceType.File, InterfaceTypes[InterfaceType.File] },
+            { InterfaceType.MQ, InterfaceTypes[InterfaceType.MQ] },
+            { InterfaceType.Amqp, "AMQP" }
+        };
+
+        public static readonly IReadOnlyDictionary<InterfaceType, string> CoiInterfaceTypeCollection = new Dictionary<InterfaceType, string>
+        {
+            { InterfaceType.File, InterfaceTypes[InterfaceType.File] },
+            { InterfaceType.SVK_MQ, InterfaceTypes[InterfaceType.SVK_MQ] },
+            { InterfaceType.SVK_HTTP, InterfaceTypes[InterfaceType.SVK_HTTP] }
+        };
+
         #region LogParams
         public static class LogParams
         {
@@ -373,6 +388,14 @@ namespace uarm.Cfg
             public bool OutSplitTo { get; set; }
             public bool useDIME { get; set; }
             public bool MakeErrMsg { get; set; }
+            public string AmqpFromClientQueue { get; set; }
+            public string AmqpToClientQueue { get; set; }
+            public string AmqpErrorQueue { get; set; }
+            public string AmqpErrorMessageQueue { get; set; }
+            public string AmqpInfoQueue { get; set; }
+            public bool IsAmqpSslEnabled { get; set; }
+            public string AmqpClientSslUserName { get; set; }
+            public string AmqpClientSslPassword { get; set; }
             public void setDefaultSndDir(string gp_name)
             {
                 SndDir = getDefaultSndDir(gp_name);

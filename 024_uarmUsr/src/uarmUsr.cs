@@ -362,6 +362,13 @@ namespace uarm.Usr
                 return 2;
         }
         /// <summary>
+        /// With check, AddUser1 (integrity and blank-name checks, its result codes); else AddUser.
+        /// </summary>
+        public static int AddUser(UserInfo ui, bool check)
+        {
+            return check ? AddUser1(ui) : AddUser(ui);
+        }
+        /// <summary>
         /// Returns true even when no such user exists. Returns false only when the integrity check
         /// fails.
         /// </summary>

@@ -1,0 +1,189 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Text;
+using obveza.Tools;
+using uarm.Cfg;
+using uarm.Common.Tools;
+using uarm.Stg;
+using uarm.Usr;
+using Xunit;
+
+namespace galvafen.Tests
+{
+    /// <summary>
+    /// The program takes its root as the parent of the entry assembly's folder Bin. Each test gets
+    /// a temp root laid out as shipped (copies of out/Bin, with uarm.hash and storage.desc, and out/Xsd)
+    /// and runs its job in an AppDomain whose entry assembly is an empty exe in that Bin.
+    /// </summary>
+    public class CoreTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        private readonly AppDomain domain;
+
+        public CoreTests()
+        {
+            string testBin = Path.GetDirectoryName(typeof(CoreTests).Assembly.Location);
+            string outDir = Path.Combine(testBin, "..", "..", "out");
+            foreach (string dir in new[] { "Bin", "Xsd" })
+                if (Directory.Exists(Path.Combine(outDir, dir)))
+                    foreach (string f in Directory.GetFiles(Path.Combine(outDir, dir)))
+                        File.Copy(f, Path.Combine(Directory.CreateDirectory(Path.Combine(root, dir)).FullName, Path.GetFileName(f)));
+            string bin = Path.Combine(root, "Bin");
+            var asm = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("start"), AssemblyBuilderAccess.Save, bin);
+            var type = asm.DefineDynamicModule("start", "start.exe").DefineType("Start");
+            var main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
+            main.GetILGenerator().Emit(OpCodes.Ret);
+            type.CreateType();
+            asm.SetEntryPoint(main);
+            asm.Save("start.exe");
+            domain = AppDomain.CreateDomain(root, null, new AppDomainSetup { ApplicationBase = testBin });
+            domain.ExecuteAssembly(Path.Combine(bin, "start.exe"));
+        }
+
+        public void Dispose()
+        {
+            AppDomain.Unload(domain);
+            Directory.Delete(root, true);
+        }
+
+        /// <summary>Runs a job in the root's domain; xunit's assertion exceptions cannot cross domains.</summary>
+        private void Run(CrossAppDomainDelegate job)
+        {
+            domain.SetData("job", job);
+            domain.DoCallBack(RunJob);
+        }
+
+        private static void RunJob()
+        {
+            try { ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("job"))(); }
+            catch (Exception e) { throw new Exception(e.ToString()); }
+        }
+
+        private static string Cfg => UarmCfg.Directories.Common.Cfg;
+
+        [Fact]
+        public void ConfigurationWrittenAtInstallKeepsItsValuesAtTheNextStart() => Run(() =>
+        {
+            Directory.CreateDirectory(Cfg);
+            Assert.True(UarmCfg.Init(Cfg, out string msg), msg);
+            Assert.True(File.Exists(Path.Combine(Cfg, "arm.cfg")));
+            var gate = (UarmCfg.GatePrm)Assert.Single(UarmCfg.GatePrmList);
+            Assert.Equal("file://" + Path.Combine(UarmCfg.Directories.Root, "Exg", "cli"), gate.pointInterface.CliDir);
+
+            UarmCfg.ClientInfo.Uis = "4525000000";
+            UarmCfg.OIDPrm.KeyOID = "1.3.6.1.4.1.3670.5.10.15";
+            gate.pointInterface.CliDir = "file:///tmp/Клиент";
+            gate.pointInterface.interfaceClient = InterfaceType.Amqp;
+            gate.Save();
+            UarmCfg.SaveConfiguration();
+            UarmCfg.Done();
+
+            UarmCfg.Init();
+            Assert.Equal("4525000000", UarmCfg.ClientInfo.Uis);
+            Assert.Equal("1.3.6.1.4.1.3670.5.10.15", UarmCfg.OIDPrm.KeyOID);
+            gate = (UarmCfg.GatePrm)Assert.Single(UarmCfg.GatePrmList);
+            Assert.Equal("file:///tmp/Клиент", gate.pointInterface.CliDir);
+            Assert.Equal(InterfaceType.Amqp, gate.pointInterface.interfaceClient);
+            Assert.False(gate.Changed());
+        });
+
+        [Fact]
+        public void ConfigurationHashCheckFailsAfterOneChangedByte() => Run(() =>
+        {
+            Directory.CreateDirectory(Cfg);
+            UarmCfg.Init(Cfg, out _);
+            UarmCfg.ClientInfo.Uis = "4525000000";
+            UarmCfg.SaveConfiguration();
+            UarmCfg.CheckHashCfg();
+
+            string file = Path.Combine(Cfg, "arm.cfg");
+            byte[] data = File.ReadAllBytes(file);
+            data[Encoding.UTF8.GetString(data).IndexOf("4525000000") + 9] = (byte)'1';
+            File.WriteAllBytes(file, data);
+            Assert.ThrowsAny<ApplicationException>(() => UarmCfg.CheckHashCfg());
+        });
+
+        /// <summary>
+        /// First start seeds the OS user as administrator; at the next start the administrator adds
+        /// an operator the way UserCfgPage does; then both are found.
+        /// </summary>
+        private static void SeedUsers()
+        {
+            string bin = UarmCfg.Directories.Common.Bin;
+            UarmStg.Create(bin);
+            UarmStg.InitInternalStg();
+            Assert.Equal(1, uarmUsr.AddUser(new UserInfo { UserName = uarmUsr.UserName, FullName = "Администратор", Role = UserRole.Administrator }));
+            UarmStg.Done(null);
+
+            UarmStg.Create(bin);
+            UarmStg.InitInternalStg();
+            Assert.Empty(uarmUsr.Init(false));
+            Assert.Equal(1, uarmUsr.AddUser(new UserInfo { UserName = "oper", FullName = "Оператор", Role = UserRole.uarmOPER }, true));
+            uarmUsr.Done();
+            UarmStg.Done(null);
+
+            UarmStg.Create(bin);
+            UarmStg.InitInternalStg();
+        }
+
+        [Fact]
+        public void UsersAddedByAdministratorAreFoundWithTheirRoles() => Run(() =>
+        {
+            SeedUsers();
+            Assert.Empty(uarmUsr.Init(false));
+            Assert.Equal(UserRole.Administrator, uarmUsr.Role);
+            Assert.Equal(UserRole.Operator, uarmUsr.GetUser("OPER").Role);
+            Assert.Equal(2, uarmUsr.GetUsers().Length);
+            UarmStg.Done(null);
+        });
+
+        [Fact]
+        public void ChangedUserRecordIsReportedByName() => Run(() =>
+        {
+            SeedUsers();
+            UarmStg.Done(null);
+            string file = Path.Combine(UarmCfg.Directories.Common.UsrStg, "usr", "usr.rec");
+            Encoding cp1251 = Encoding.GetEncoding(1251);
+            File.WriteAllText(file, File.ReadAllText(file, cp1251).Replace("Оператор", "Операторы"), cp1251);
+
+            UarmStg.Create(UarmCfg.Directories.Common.Bin);
+            UarmStg.InitInternalStg();
+            Assert.Equal(new[] { "OPER" }, uarmUsr.Init(false));
+            Assert.False(uarmUsr.checkUserIntergrity1());
+            UarmStg.Done(null);
+        });
+
+        [Fact]
+        public void SoftwareCheckPassesAgainstTheBuiltListAndNamesAChangedFile() => Run(() =>
+        {
+            SoftwareCheck.Check(false);
+
+            File.AppendAllText(Path.Combine(UarmCfg.Directories.Common.Bin, "storage.desc"), " ");
+            var e = Assert.Throws<GalvafenException>(() => SoftwareCheck.Check(true));
+            Assert.Contains("storage.desc", e.Message);
+        });
+
+        [Fact]
+        public void MessageNumbersCountUpWithinADayAndStartAgainOnANewDay() => Run(() =>
+        {
+            Assert.Equal(1, UarmSeq.GetNextNo("4525000000"));
+            Assert.Equal(2, UarmSeq.GetNextNo("4525000000"));
+            Assert.Equal(1, UarmSeq.GetNextNo("4525000001"));
+
+            string today = Path.Combine(Cfg, DateTime.Now.ToString("yyMMdd") + "_4525000000.seqMsg");
+            File.Move(today, Path.Combine(Cfg, DateTime.Now.AddDays(-1).ToString("yyMMdd") + "_4525000000.seqMsg"));
+            Assert.Equal(1, UarmSeq.GetNextNo("4525000000"));
+        });
+
+        [Fact]
+        public void MessageNumberPastTheLimitStartsAgainAtOneOnce() => Run(() =>
+        {
+            Directory.CreateDirectory(Cfg);
+            File.WriteAllBytes(Path.Combine(Cfg, DateTime.Now.ToString("yyMMdd") + "_4525000000.seqMsg"), BitConverter.GetBytes(UarmCfg.maxSq() + 1));
+            Assert.Equal(1, UarmSeq.GetNextNo("4525000000"));
+            Assert.Equal(2, UarmSeq.GetNextNo("4525000000"));
+        });
+    }
+}
