@@ -60,7 +60,7 @@ namespace uarm.Gate
                     DocInfo di = DocInquirer.GetStreamInfo(streamInput);
 
                     history.record("Проверка содержимого файла");
-                    if ((int)di.docType != (int)DocType.SOAP)
+                    if ((int)di.docType != (int)obveza.Ufebs.Enums.DocTypes.SigEnvelope)
                         throw new ProcessingException("0010",
                                                            String.Format("Неверный тип сообщения в файле {0}. Должен быть 'Конверт КА'",
                                                                          Filename));
@@ -298,9 +298,9 @@ namespace uarm.Gate
                     File.Delete(Path.Combine(outUri.LocalPath, Filename));
                     return;
                 }
-                // Only with a non-Direct input interface is the source file deleted after a
-                // successful send.
-                if(_gate.InputChannel.InterfaceType != obveza.Transport.ETransportType.Direct)
+                // Only with a non-folder input interface (a temporary copy) is the source file
+                // deleted after a successful send.
+                if(_gate.InputChannel.InterfaceType != InterfaceType.Folder)
                     DeleteExistFile(FullFilename);            
             });
         }  // End WriteToOut

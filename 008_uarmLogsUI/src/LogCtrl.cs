@@ -15,6 +15,7 @@ namespace uarm.Logs.UI
             get { return terminalBox.Capacity; }
             set { terminalBox.Capacity = value; }
         }
+        internal TerminalList Terminal { get { return terminalBox; } }
         public string PathToLogFile
         {
             get { return logPath; }
@@ -95,7 +96,8 @@ namespace uarm.Logs.UI
                 // read from the last position; the loop only sleeps when nothing changed.
                 if (file.Length != position)
                 {
-                    List<LogRecord> recs = LogWriter.ReadLog(path, position, false);
+                    // ReadLog seeks to offset + 32 (past the file's hash), so the header is taken off.
+                    List<LogRecord> recs = LogWriter.ReadLog(path, Math.Max(0, position - 32), false);
 
                     if (this.IsHandleCreated)
                     {

@@ -230,7 +230,7 @@ namespace uarm.Common.UI
 		
 		private void writeSysInfo(StreamWriter sw)
 		{
-			WindowsSystemInformation si = new WindowsSystemInformation(sw);
+			ASystemInformation si = Environment.OSVersion.Platform == PlatformID.Unix ? (ASystemInformation)new LinuxSystemInformation(sw) : new WindowsSystemInformation(sw);
 
 			si.GetCommonInfo();
 			si.GetFrameworkInfo();

@@ -162,6 +162,11 @@ namespace uarm.Common.UI
         #endregion
 
         #region public static
+        public static void Show(string action, string text)
+        {
+            Show(action, text, LogMsgTypes.Error, true);
+        }
+
         public static void Show(string action, string text, int code, LogMsgTypes msgType, bool writeLog)
         {
             Show(msgType, action, text, MakeStackString(), code, writeLog);

@@ -632,7 +632,7 @@ namespace uarm.Common.UI
 			// 
 			// imageList
 			// 
-			this.imageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList.ImageStream")));
+			for (int i = 0; i < 3; i++) this.imageList.Images.Add(new System.Drawing.Bitmap(16, 16)); // пустые заготовки картинок списка
 			this.imageList.TransparentColor = System.Drawing.Color.Transparent;
 			this.imageList.Images.SetKeyName(0, "");
 			this.imageList.Images.SetKeyName(1, "");

@@ -1,5 +1,4 @@
 using uarm.Cfg;
-using obveza.Transport.Exceptions;
 using obveza.Logs;
 
 namespace uarm.Gate {

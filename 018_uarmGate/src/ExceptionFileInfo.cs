@@ -42,11 +42,12 @@ namespace uarm.Gate {
             var str = new StringBuilder();
             // Walks the inner-exception chain, writing four lines per level: file name, code,
             // extra message and message.
-            while (Exception != null)
+            var exception = Exception;
+            while (exception != null)
             {
                 str.AppendLine(Filename);
 
-                var processing_exception = Exception as ProcessingException;
+                var processing_exception = exception as ProcessingException;
                 if (processing_exception != null)
                 {
                     str.AppendLine(processing_exception.Code);
@@ -60,11 +61,9 @@ namespace uarm.Gate {
                     str.AppendLine("");
                 }
 
-                str.AppendLine(Exception.Message);
+                str.AppendLine(exception.Message);
 
-                // This overwrites the Exception property, so after one call it is null and a
-                // second call returns an empty string.
-                Exception = Exception.InnerException;
+                exception = exception.InnerException;
             }
 
             return str.ToString();

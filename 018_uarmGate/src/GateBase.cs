@@ -1,4 +1,3 @@
-using obveza.Common;
 using obveza.Logs;
 using obveza.Sign;
 using obveza.Transport;
@@ -518,7 +517,7 @@ namespace uarm.Gate
                         throw new ProcessingException("0201", "ЗК отсутствует в ЭС");
 
                     CertInfo inf = default(CertInfo);
-                    obveza.Sign.ObvezaSign.Sign.Check(bodyStream.ToArray(), attachments[0], ref inf);
+                    obveza.Sign.ObvezaSign.Sign.Check(bodyStream.ToArray(), attachments[0], out inf);
                     postCheck(inf, filename, first_check: first_ed);
                 }
             }
@@ -619,9 +618,8 @@ namespace uarm.Gate
                 {
                     history.record("Извлечение типа документа из файла");
                     DocInfo docInfo = DocInquirer.GetFileInfo(filename);
-                    // This branch calls checkZKWhole when docType equals DocTypes.Packet, and the
-                    // per-ED path otherwise.
-                    if (docInfo.docType == DocTypes.Packet)
+                    // A single ED is checked as a whole; a packet goes the per-ED path.
+                    if (docInfo.docType != DocTypes.Packet)
                     {
                         history.record("Проверка ЗК одиночного документа");
                         checkZKWhole(filename);
@@ -742,7 +740,7 @@ namespace uarm.Gate
                 throw new ProcessingException(exceptionMessage, LastError.ErrorText);
             }
             // The regulation key usage is always checked, whatever the must-lists hold.
-            if (!Array.Exists(Reglament.Oids, el => el == certInfo.ReglamentKeyUsage))
+            if (!Array.Exists(OidConst.ReglamentOID, el => el == certInfo.ReglamentKeyUsage))
             {
                 LastError.set(GateError.Code.E_WRONG_KEY_USAGE, "???");
                 throw new ProcessingException(exceptionMessage, LastError.ErrorText);

@@ -17,7 +17,7 @@ namespace uarm.Gate {
     public int Out { get; set; } = 0;
     public int Bad { get; set; } = 0;
     public int RemainingTime { get; set; }
-    public Cfg.Counter NotPerformed { get; set; } = new Cfg.Counter();
+    public Counter NotPerformed { get; set; } = new Counter();
     public String LastError { get;set; } = null;
     public String Filename { get; set; }
     public Boolean Processed { get; set; }

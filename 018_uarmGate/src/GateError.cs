@@ -10,7 +10,9 @@ namespace uarm.Gate {
       E_VALIDATION_ERR,
       E_WRONG_OID,
       E_NO_OID,
-      E_WRONG_KEY_USAGE
+      E_WRONG_KEY_USAGE,
+      SUCCESS = E_SUCCESS, NoError = E_SUCCESS, NoErrors = E_SUCCESS,
+      CommonError = E_EXTERNAL, NoCryptCert = E_NO_OID
     }
 
     /// <summary>

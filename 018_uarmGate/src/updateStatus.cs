@@ -15,7 +15,10 @@ namespace uarm.Gate
         Enter   = 0x08,
         Leave   = 0x10,
         Stop    = 0x20,
-        Step    = 0x40 
+        Step    = 0x40,
+        GateRun = 0x80,
+        ItemWaiting = Enter, ItemRecieved = Leave, GateStopped = Stop, UpdateTime = Step,
+        INIT = GateRun, StatusBarGfx = GateRun
     }
 
     public delegate void updateStatus(

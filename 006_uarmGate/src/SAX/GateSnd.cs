@@ -6,7 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using obveza.Tools;
 using obveza.Logs;
-using obveza.Sign.ObvezaSign;
+using static obveza.Sign.ObvezaSign;
 using obveza.Transport;
 using uarm.Common.Tools;
 using uarm.Cfg;
@@ -210,8 +210,8 @@ namespace uarm.Gate.SAX
                             new HistoryLevel("Цикл обработки сообщений").DoAction(cycle_history =>
                             {
                                 // Two modes: buffered channels are browsed and processed as a
-                                // batch, while the threaded file system channel streams items one
-                                // by one through StartMessageProcessing.
+                                // batch, while the AMQP channel (FilesystemThreaded), which has no
+                                // browse, streams items one by one through StartMessageProcessing.
                                 if (InputChannel.InterfaceType !=
                                     InterfaceType.FilesystemThreaded)
                                 {

@@ -3,17 +3,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 
-using obveza.Exceptions;
 using obveza.Logs;
 using obveza.Sign;
 using obveza.Transport;
 using obveza.Ufebs;
 using obveza.Ufebs.Envelope;
-using obveza.Update;
 
 using uarm.Common.Tools;
 
-using uarmGate.Extentions;
+using uarm.Cfg;
 
 namespace uarm.Gate.SAX
 {

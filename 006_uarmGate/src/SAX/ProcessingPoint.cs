@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 
-using obveza.Ini;
 using obveza.Transport;
-using obveza.Update;
 
 using uarm.Cfg;
 using uarm.Common.Tools;

@@ -34,13 +34,13 @@ namespace uarm.Gate.SAX
             {
                 // Each parameter set gives at most one exchange point; inactive ones are only
                 // logged.
-                var gateParameterList = UarmCfg.GatePrmList();
+                var gateParameterList = UarmCfg.GatePrmList;
 
                 // обработка параметров приложения
                 ObvezaLog.Print(LogMsgTypes.TYPE_LOG, "Шлюз.", @"Инициализация. Начало.");
 
                 // проверка на активность точек обмена
-                foreach (var gateParameters in gateParameterList)
+                foreach (UarmCfg.GatePrm gateParameters in gateParameterList)
                 {
                     new HistoryLevel("Инициализация очки обмена " + gateParameters.Name)
                     .DoAction(_ =>
@@ -64,7 +64,7 @@ namespace uarm.Gate.SAX
                             {
                                 new ErrorBox(LogMsgTypes.TYPE_ERROR
                                     , "Инициализация точки обмена " + gateParameters.Name + ". " + HistoryLevel.getLastMessage()
-                                    , ex.Message).Show(oper_form, modal: true);
+                                    , ex.Message).Show(oper_form, true);
 
                                 // The history report is logged after the dialog closes, because
                                 // the modal dialog blocks until then.
@@ -81,7 +81,7 @@ namespace uarm.Gate.SAX
             }
             catch (Exception ex)
             {
-                new ErrorBox(LogMsgTypes.TYPE_ERROR, "Инициализация обработчиков", ex.Message).Show(oper_form, modal: true);
+                new ErrorBox(LogMsgTypes.TYPE_ERROR, "Инициализация обработчиков", ex.Message).Show(oper_form, true);
                 return false;
             }
         }
@@ -124,7 +124,7 @@ namespace uarm.Gate.SAX
                 {
                     new ErrorBox(LogMsgTypes.TYPE_ERROR,
                         "Запуск точки обмена " + point.ParametersName + ". " + HistoryLevel.getLastMessage(),
-                        ex.Message).Show(oper_form, modal: true);
+                        ex.Message).Show(oper_form, true);
                     logHistory(point.ParametersName);
                 }
             }

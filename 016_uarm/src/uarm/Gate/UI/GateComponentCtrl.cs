@@ -63,7 +63,7 @@ namespace uarm.Gate.UI
       // 
       // il1
       // 
-      this.il1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("il1.ImageStream")));
+      this.il1.Images.AddRange(new Image[] { new Bitmap(16, 16), new Bitmap(16, 16), new Bitmap(16, 16) }); // idle, green, red: blank placeholders
       this.il1.TransparentColor = System.Drawing.Color.Transparent;
       this.il1.Images.SetKeyName(0, "");
       this.il1.Images.SetKeyName(1, "");
@@ -325,7 +325,7 @@ namespace uarm.Gate.UI
       Inc = Gate.Status.Inc;
       Out = Gate.Status.Out;
       Err = Gate.Status.Bad;
-      Perf = Gate.Status.NotPerformed.Get();
+      Perf = Gate.Status.NotPerformed.get();
 
       switch (reason)
       {

@@ -34,7 +34,7 @@ namespace uarm.Gate.UI
       // 
       // imageListToolBar
       // 
-      this.imageListToolBar.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListToolBar.ImageStream")));
+      this.imageListToolBar.Images.AddRange(new System.Drawing.Image[] { new System.Drawing.Bitmap(16, 16), new System.Drawing.Bitmap(16, 16), new System.Drawing.Bitmap(16, 16) }); // blank placeholders
       this.imageListToolBar.TransparentColor = System.Drawing.Color.Transparent;
       this.imageListToolBar.Images.SetKeyName(0, "topoFF24.gif");
       this.imageListToolBar.Images.SetKeyName(1, "topon24.gif");
