@@ -701,7 +701,7 @@ namespace uarm
         /// <summary>
         /// First-time setup: must run from a fixed local drive. It registers the event log source,
         /// opens the log in recovery mode, marks the configuration as installed on this machine,
-        /// and records the software checksums with Check(true).
+        /// checks the Bin files against uarm.hash with Check(true), and removes the install marker.
         /// </summary>
         internal static void procInstall(String strBinDir, NeedInstallFile installFile)
         {
@@ -746,6 +746,7 @@ namespace uarm
 
                 uarm.Common.Tools.SoftwareCheck.Check(true);
                 ObvezaLog.Print(LogMsgTypes.Info, ACTION, "Целостность ПО проверена");
+                installFile.DeleteNeedInstallFile();
 
                 MessageBox.Show("Начальное конфигурирование успешно завершено.", "Начальное конфигурирование", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 ObvezaLog.Print(LogMsgTypes.Info, ACTION, "Начальное конфигурирование успешно завершено");
@@ -967,6 +968,10 @@ namespace uarm
         /// </summary>
         public static Boolean CheckLog()
         {
+            // Damage must throw here: in recovery state (set by initLogRecovery) LogWriter.Check
+            // and the hash readers only log it, so the check runs outside that state.
+            Boolean recoveryState = LogHash.IsAIBRecoveryState;
+            LogHash.IsAIBRecoveryState = false;
             try
             {
                 Int32 countAll = 0;
@@ -1049,6 +1054,7 @@ namespace uarm
             }
             finally
             {
+                LogHash.IsAIBRecoveryState = recoveryState;
                 WaitBox.Close();
             }
         }

@@ -181,7 +181,7 @@ namespace uarm.Oper
 			{
 				case InterfaceType.File:
 					return gatePrm.pointInterface.OutDir;
-				case InterfaceType.MQ:
+				case InterfaceType.SVK_MQ:
 					return gatePrm.SvkParameters.mqAdrTo();
 				case InterfaceType.Http:
 					return gatePrm.SvkParameters.httpAdrTo();
@@ -194,7 +194,7 @@ namespace uarm.Oper
 			{
 				case InterfaceType.File:
 					return gatePrm.pointInterface.IncDir;
-				case InterfaceType.MQ:
+				case InterfaceType.SVK_MQ:
 					return gatePrm.SvkParameters.mqAdrFrom();
 				case InterfaceType.Http:
 					return gatePrm.SvkParameters.httpAdrFrom();
@@ -372,7 +372,7 @@ namespace uarm.Oper
 			// 
 			this.bRestart.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
 			this.bRestart.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.bRestart.Image = ((System.Drawing.Image)(resources.GetObject("bRestart.Image")));
+			this.bRestart.Image = Resources.restart24;
 			this.bRestart.Location = new System.Drawing.Point(230, 4);
 			this.bRestart.Margin = new System.Windows.Forms.Padding(2);
 			this.bRestart.Name = "bRestart";
@@ -385,7 +385,7 @@ namespace uarm.Oper
 			// bGate
 			// 
 			this.bGate.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.bGate.Image = ((System.Drawing.Image)(resources.GetObject("bGate.Image")));
+			this.bGate.Image = Resources.gate;
 			this.bGate.Location = new System.Drawing.Point(34, 4);
 			this.bGate.Margin = new System.Windows.Forms.Padding(2);
 			this.bGate.Name = "bGate";
@@ -412,7 +412,7 @@ namespace uarm.Oper
 			// 
 			this.bExit.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
 			this.bExit.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.bExit.Image = ((System.Drawing.Image)(resources.GetObject("bExit.Image")));
+			this.bExit.Image = Resources.exit;
 			this.bExit.Location = new System.Drawing.Point(260, 4);
 			this.bExit.Margin = new System.Windows.Forms.Padding(2);
 			this.bExit.Name = "bExit";
