@@ -137,7 +137,7 @@ namespace uarm.Admin
 			}
 			// The current point is also in GatePrmList, so editing an existing point flags its own
 			// unchanged name as a duplicate.
-			foreach(UarmCfg.GatePrm gp in UarmCfg.GatePrmList())
+			foreach(UarmCfg.GatePrm gp in UarmCfg.GatePrmList)
 				if (gp.Name == tbName.Text)
 				{
 					ep1.SetError(tbName, "Точка обмена с таким именем уже существует");

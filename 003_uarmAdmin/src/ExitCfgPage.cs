@@ -94,7 +94,7 @@ namespace uarm.Admin
             // 
             // il1
             // 
-            this.il1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("il1.ImageStream")));
+            for (int i = 0; i < 3; i++) this.il1.Images.Add(new System.Drawing.Bitmap(16, 16)); // пустые заготовки картинок светофора
             this.il1.TransparentColor = System.Drawing.Color.Transparent;
             this.il1.Images.SetKeyName(0, "state_red.ico");
             this.il1.Images.SetKeyName(1, "state_yel.ico");
@@ -131,7 +131,7 @@ namespace uarm.Admin
 
             // Trim removes surrounding spaces before counting, so " 123456789 " fails with 9
             // characters; a value of exactly 10 passes.
-            if (UarmCfg.ClientInfo.Uis.Trim().Length != 10)
+            if ((UarmCfg.ClientInfo.Uis ?? "").Trim().Length != 10)
                 lvi = lvChkResult.Items.Add("  \"УИС клиента\" должно содержать 10 символов", 0);
 
             if (string.IsNullOrEmpty(UarmCfg.Directories.Common.Tmp))
@@ -160,7 +160,7 @@ namespace uarm.Admin
             lvi.Font = new Font(lvi.Font, FontStyle.Bold);
             lvi.BackColor = SystemColors.ControlLight;
 
-            foreach (UarmCfg.GatePrm gatePrm in UarmCfg.GatePrmList())
+            foreach (UarmCfg.GatePrm gatePrm in UarmCfg.GatePrmList)
                 checkGateConfig(gatePrm);
         }
 

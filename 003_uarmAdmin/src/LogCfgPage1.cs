@@ -11,7 +11,7 @@ using uarm.Admin.Properties;
 using uarm.Cfg;
 using uarm.Common.Tools;
 using uarm.Common.UI;
-using uarm.Log.UI;
+using uarm.Logs.UI;
 using uarm.Usr;
 
 namespace uarm.Admin
@@ -154,7 +154,7 @@ namespace uarm.Admin
             // 
             // imageListLog
             // 
-            this.imageListLog.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListLog.ImageStream")));
+            for (int i = 0; i < 4; i++) this.imageListLog.Images.Add(new System.Drawing.Bitmap(16, 16)); // пустые заготовки картинок типов записей
             this.imageListLog.TransparentColor = System.Drawing.Color.Transparent;
             this.imageListLog.Images.SetKeyName(0, "");
             this.imageListLog.Images.SetKeyName(1, "");
@@ -163,7 +163,7 @@ namespace uarm.Admin
             // 
             // imageListFilter
             // 
-            this.imageListFilter.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListFilter.ImageStream")));
+            for (int i = 0; i < 6; i++) this.imageListFilter.Images.Add(new System.Drawing.Bitmap(16, 16)); // пустые заготовки картинок кнопок
             this.imageListFilter.TransparentColor = System.Drawing.Color.Transparent;
             this.imageListFilter.Images.SetKeyName(0, "filter.ico");
             this.imageListFilter.Images.SetKeyName(1, "filter_on.ico");
@@ -354,7 +354,7 @@ namespace uarm.Admin
             // 
             // imageListTreeLog
             // 
-            this.imageListTreeLog.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListTreeLog.ImageStream")));
+            for (int i = 0; i < 12; i++) this.imageListTreeLog.Images.Add(new System.Drawing.Bitmap(16, 16)); // пустые заготовки картинок дерева
             this.imageListTreeLog.TransparentColor = System.Drawing.Color.Transparent;
             this.imageListTreeLog.Images.SetKeyName(0, "folder_dis.gif");
             this.imageListTreeLog.Images.SetKeyName(1, "progs_dis.png");
@@ -530,6 +530,7 @@ namespace uarm.Admin
         {
             InitializeComponent();
             AdaptFontSize();
+            fontBold = new Font(treeViewProtocols.Font, FontStyle.Bold);
         }
 
         #region Overrides

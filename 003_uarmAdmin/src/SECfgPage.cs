@@ -4,7 +4,8 @@ namespace uarm.Admin {
 	using System.ComponentModel;
 	using System.Windows.Forms;
 
-	using uarm.Cfg.UarmCfg;
+	using uarm.Cfg;
+	using static uarm.Cfg.UarmCfg;
 
 	/// <summary>
 	/// Page for the transport envelope settings held in gatePrm.envelope. LoadPage fills the

@@ -376,7 +376,7 @@ namespace uarm.Admin
 
         public override bool LoadPage()
         {
-            // Loads only once. Later calls return false and do not add the Reglament.Oids items
+            // Loads only once. Later calls return false and do not add the OidConst.ReglamentOID items
             // again.
             if (loadPage)
             {
@@ -404,14 +404,14 @@ namespace uarm.Admin
 
             tbCryptOID.Text = gatePrm.signatura.CryptOID;
 
-            cbBaseOID.Items.AddRange(Reglament.Oids);
+            cbBaseOID.Items.AddRange(OidConst.ReglamentOID);
             if (!string.IsNullOrEmpty(gatePrm.signatura.ReglamentOID))
             {
                 cbBaseOID.SelectedItem = gatePrm.signatura.ReglamentOID;
             }
             else
             {
-                // Used when no OID is saved. If this value is not in Reglament.Oids, the combo
+                // Used when no OID is saved. If this value is not in OidConst.ReglamentOID, the combo
                 // keeps no selection and its Text is empty.
                 cbBaseOID.SelectedItem = "1.3.6.1.4.1.3670.4.20.6";
             }

@@ -61,7 +61,7 @@ public class UserCfgPage : ConfigPage {
 		// 
 		// imageListToolbar
 		// 
-		this.imageListToolbar.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageListToolbar.ImageStream")));
+		for (int i = 0; i < 3; i++) this.imageListToolbar.Images.Add(new System.Drawing.Bitmap(16, 16)); // пустые заготовки картинок ролей
 		this.imageListToolbar.TransparentColor = System.Drawing.Color.Transparent;
 		this.imageListToolbar.Images.SetKeyName(0, "");
 		this.imageListToolbar.Images.SetKeyName(1, "");
@@ -230,7 +230,7 @@ public class UserCfgPage : ConfigPage {
 		}
 
 		UserInfo tmp_ui = new UserInfo();
-		tmp_ui.Role = UserRole.uarmOPER;
+		tmp_ui.Role = ud.UI.Role;
 		ud.UI = tmp_ui;
 		if (ud.ShowDialog() != DialogResult.OK) return;
 
