@@ -102,7 +102,7 @@ namespace uarm.Common.UI
 			this.lInfo.Name = "lInfo";
 			this.lInfo.Size = new System.Drawing.Size(504, 36);
 			this.lInfo.TabIndex = 0;
-			this.lInfo.Text = "Персонал, регистрируемый в ПП АРМ КБР-Н. Укажите полные имена; добавьте Администратора ИБ и операторов.";
+			this.lInfo.Text = "Персонал, регистрируемый в " + uarmRes.Product + ". Укажите полные имена; добавьте Администратора ИБ и операторов.";
 			// 
 			// dgvUsers
 			// 
