@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
-using System.Reflection.Emit;
 using System.Text;
 using obveza.Tools;
 using uarm.Cfg;
@@ -13,54 +11,10 @@ using Xunit;
 namespace galvafen.Tests
 {
     /// <summary>
-    /// The program takes its root as the parent of the entry assembly's folder Bin. Each test gets
-    /// a temp root laid out as shipped (copies of out/Bin, with uarm.hash and storage.desc, and out/Xsd)
-    /// and runs its job in an AppDomain whose entry assembly is an empty exe in that Bin.
+    /// Configuration, users, software check and message numbers, each on a root of its own.
     /// </summary>
-    public class CoreTests : IDisposable
+    public class CoreTests : TestRoot
     {
-        private readonly string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-        private readonly AppDomain domain;
-
-        public CoreTests()
-        {
-            string testBin = Path.GetDirectoryName(typeof(CoreTests).Assembly.Location);
-            string outDir = Path.Combine(testBin, "..", "..", "out");
-            foreach (string dir in new[] { "Bin", "Xsd" })
-                if (Directory.Exists(Path.Combine(outDir, dir)))
-                    foreach (string f in Directory.GetFiles(Path.Combine(outDir, dir)))
-                        File.Copy(f, Path.Combine(Directory.CreateDirectory(Path.Combine(root, dir)).FullName, Path.GetFileName(f)));
-            string bin = Path.Combine(root, "Bin");
-            var asm = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("start"), AssemblyBuilderAccess.Save, bin);
-            var type = asm.DefineDynamicModule("start", "start.exe").DefineType("Start");
-            var main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
-            main.GetILGenerator().Emit(OpCodes.Ret);
-            type.CreateType();
-            asm.SetEntryPoint(main);
-            asm.Save("start.exe");
-            domain = AppDomain.CreateDomain(root, null, new AppDomainSetup { ApplicationBase = testBin });
-            domain.ExecuteAssembly(Path.Combine(bin, "start.exe"));
-        }
-
-        public void Dispose()
-        {
-            AppDomain.Unload(domain);
-            Directory.Delete(root, true);
-        }
-
-        /// <summary>Runs a job in the root's domain; xunit's assertion exceptions cannot cross domains.</summary>
-        private void Run(CrossAppDomainDelegate job)
-        {
-            domain.SetData("job", job);
-            domain.DoCallBack(RunJob);
-        }
-
-        private static void RunJob()
-        {
-            try { ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("job"))(); }
-            catch (Exception e) { throw new Exception(e.ToString()); }
-        }
-
         private static string Cfg => UarmCfg.Directories.Common.Cfg;
 
         [Fact]

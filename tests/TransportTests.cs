@@ -211,7 +211,7 @@ namespace galvafen.Tests
         /// <summary>
         /// A broker queue for ContainerHost: keeps what senders put and hands it to receivers.
         /// </summary>
-        private sealed class BrokerQueue : IMessageProcessor, Amqp.Listener.IMessageSource
+        internal sealed class BrokerQueue : IMessageProcessor, Amqp.Listener.IMessageSource
         {
             private readonly ConcurrentQueue<byte[]> bodies = new ConcurrentQueue<byte[]>();
             private readonly SemaphoreSlim available = new SemaphoreSlim(0);

@@ -162,10 +162,9 @@ namespace uarm.Gate.SAX
 
                                  var termWaiting = false;
                                  cycle_history.record("Обработка списка сообщений");
-                                 // After a listing error nothing is processed this cycle, and
-                                 // since GcsStatus.Error is only cleared on thread start, later
-                                 // cycles skip processing too.
-                                 if ((items != null) && !GcsStatus.Error)
+                                 // After a listing error items stays null and nothing is
+                                 // processed this cycle; the error light stays on until cleared.
+                                 if (items != null)
                                  {
                                      termWaiting = ProcessList(items);
                                  }
@@ -439,6 +438,10 @@ namespace uarm.Gate.SAX
                 // ошибка в статус-баре
                 GcsStatus.Error = true;
                 GcsStatus.LastError = exceptionFileInfo.Exception.Message;
+
+                // The file goes to the rejected resource and leaves the input, as in GateSnd.
+                CopyToError(exceptionFileInfo);
+                InputChannel.Input.Delete(exceptionFileInfo.Item);
 
                 // Формирование файла с сообщением об ошибке
                 if (GatePrm.pointInterface.MakeErrMsg)

@@ -516,9 +516,10 @@ namespace uarm.Gate.UI
       if (lPerf.Left + lPerf.Width > 165) lErr.Left = lOut.Left + lOut.Width + 5;
       else lErr.Left = 170;
 
-      Width = lErr.Left + lErr.Width + 15;
-      // The minimum width follows the computed width, so the row cannot shrink over its counters.
-      MinimumSize = new Size(Width, Height);
+      // The row is docked, so the panel sets its width; the counters' width is its minimum, so the
+      // row cannot shrink over its counters (setting Width here fights the docking, and under Mono
+      // the layout never settles).
+      MinimumSize = new Size(lErr.Left + lErr.Width + 15, Height);
 
       pbRed.Left = Width - pbRed.Width - 5;
       pbGreen.Left = pbRed.Left - 20;

@@ -224,8 +224,9 @@ namespace uarm.Gate.UI
       foreach (var ctrl in _gateComponents)
       {
         h += ctrl.Height;
-        // The width is taken from the last row, as all rows are laid out the same way.
-        w = ctrl.Width;
+        // The width is taken from the last row, as all rows are laid out the same way: its
+        // counters' width (the docked row itself is as wide as the panel).
+        w = ctrl.MinimumSize.Width;
       }
       // Both limits use the same height, so the window height is fixed to the button panel plus
       // every row.
