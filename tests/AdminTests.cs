@@ -3,8 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
-using System.Reflection.Emit;
 using System.Text;
 using System.Windows.Forms;
 using obveza.Logs;
@@ -22,49 +20,10 @@ namespace galvafen.Tests
 {
     /// <summary>
     /// The save paths behind the administrator's pages, driven as the pages are: LoadPage, the
-    /// boxes, ExitPage. The program takes its root from the entry assembly, so each test runs in an
-    /// AppDomain whose entry is an empty exe in a temp root's Bin holding copies of out/Bin.
+    /// boxes, ExitPage, each on a root of its own.
     /// </summary>
-    public class AdminTests : IDisposable
+    public class AdminTests : TestRoot
     {
-        private readonly string root = Path.Combine(Path.GetTempPath(), "admin_" + Guid.NewGuid().ToString("N"));
-        private readonly AppDomain domain;
-
-        public AdminTests()
-        {
-            string testBin = Path.GetDirectoryName(typeof(AdminTests).Assembly.Location);
-            string bin = Directory.CreateDirectory(Path.Combine(root, "Bin")).FullName;
-            foreach (string f in Directory.GetFiles(Path.Combine(testBin, "..", "..", "out", "Bin")))
-                File.Copy(f, Path.Combine(bin, Path.GetFileName(f)));
-            var asm = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("start"), AssemblyBuilderAccess.Save, bin);
-            var type = asm.DefineDynamicModule("start", "start.exe").DefineType("Start");
-            var main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
-            main.GetILGenerator().Emit(OpCodes.Ret);
-            type.CreateType();
-            asm.SetEntryPoint(main);
-            asm.Save("start.exe");
-            domain = AppDomain.CreateDomain(root, null, new AppDomainSetup { ApplicationBase = testBin });
-            domain.ExecuteAssembly(Path.Combine(bin, "start.exe"));
-        }
-
-        public void Dispose()
-        {
-            AppDomain.Unload(domain);
-            Directory.Delete(root, true);
-        }
-
-        private void Run(CrossAppDomainDelegate job)
-        {
-            domain.SetData("job", job);
-            domain.DoCallBack(RunJob);
-        }
-
-        private static void RunJob()
-        {
-            try { ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("job"))(); }
-            catch (Exception e) { throw new Exception(e.ToString()); }
-        }
-
         /// <summary>A configuration as install leaves it: defaults with the gate "obveza".</summary>
         private static void NewConfiguration()
         {

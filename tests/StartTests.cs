@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
-using System.Reflection.Emit;
 using obveza.Logs;
 using obveza.Sign;
 using uarm;
@@ -14,51 +12,11 @@ namespace galvafen.Tests
 {
     /// <summary>
     /// Start-path jobs of the exe (uarmCore) and of the operator's integrity check (uarmOper). Each
-    /// step runs in a fresh AppDomain whose entry assembly is an empty exe in a temp root's Bin, so
-    /// the program's static state (ObvezaLog, UarmCfg, ObvezaSign) starts anew, as in a new process.
+    /// start after the first begins a new domain on the test's root (StartAnew), so the program's
+    /// static state (ObvezaLog, UarmCfg, ObvezaSign) starts anew, as in a new process.
     /// </summary>
-    public class StartTests : IDisposable
+    public class StartTests : TestRoot
     {
-        private readonly string root = Path.Combine(Path.GetTempPath(), "start_" + Guid.NewGuid().ToString("N"));
-
-        public StartTests()
-        {
-            var asm = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("start"), AssemblyBuilderAccess.Save, Directory.CreateDirectory(Path.Combine(root, "Bin")).FullName);
-            var type = asm.DefineDynamicModule("start", "start.exe").DefineType("Start");
-            var main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
-            main.GetILGenerator().Emit(OpCodes.Ret);
-            type.CreateType();
-            asm.SetEntryPoint(main);
-            asm.Save("start.exe");
-        }
-
-        public void Dispose()
-        {
-            try { Directory.Delete(root, true); } catch (IOException) { }
-        }
-
-        /// <summary>Runs a step as one start of the program; xunit's exceptions cannot cross domains.</summary>
-        private void Start(CrossAppDomainDelegate step)
-        {
-            AppDomain domain = AppDomain.CreateDomain(root, null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(typeof(StartTests).Assembly.Location) });
-            try
-            {
-                domain.ExecuteAssembly(Path.Combine(root, "Bin", "start.exe"));
-                domain.SetData("step", step);
-                domain.DoCallBack(RunStep);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
-        }
-
-        private static void RunStep()
-        {
-            try { ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("step"))(); }
-            catch (Exception e) { throw new Exception(e.ToString()); }
-        }
-
         private static string LogDir => UarmCfg.Directories.Common.Log;
 
         /// <summary>A start that writes the log (opened as install opens it), then ends.</summary>
@@ -87,15 +45,17 @@ namespace galvafen.Tests
         [Fact]
         public void LogRecoveryCheckFindsAChangedAndThenAMissingLogFile()
         {
-            Start(WriteLog);
+            Run(WriteLog);
             string log = Directory.GetFiles(Directory.GetDirectories(Path.Combine(root, "Log"))[0], "*.log")[0];
             byte[] data = File.ReadAllBytes(log);
             data[data.Length - 3] ^= 1;
             File.WriteAllBytes(log, data);
-            Start(CheckLogFindsDamage);
+            StartAnew();
+            Run(CheckLogFindsDamage);
 
             File.Delete(log);
-            Start(CheckLogFindsDamage);
+            StartAnew();
+            Run(CheckLogFindsDamage);
         }
 
         /// <summary>
@@ -126,7 +86,7 @@ namespace galvafen.Tests
         [Fact]
         public void IntegrityReportGoesOutThroughTheFirstActiveGate()
         {
-            Start(() =>
+            Run(() =>
             {
                 OperatorStart();
                 new IntegrityChecker().sendEd997(new IntegrityCheckingResult(Ed997Enveloper.EventCode.BadPvo));
@@ -139,7 +99,7 @@ namespace galvafen.Tests
         [Fact]
         public void IntegrityReportWithoutAnActiveGateFails()
         {
-            Start(() =>
+            Run(() =>
             {
                 OperatorStart();
                 var gate = (UarmCfg.GatePrm)UarmCfg.GatePrmList[0];

@@ -15,8 +15,8 @@ namespace galvafen.Tests
     /// </summary>
     public abstract class TestRoot : IDisposable
     {
-        private readonly string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-        private readonly AppDomain domain;
+        protected readonly string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        private AppDomain domain;
 
         protected TestRoot()
         {
@@ -34,8 +34,16 @@ namespace galvafen.Tests
             type.CreateType();
             asm.SetEntryPoint(main);
             asm.Save("start.exe");
-            domain = AppDomain.CreateDomain(root, null, new AppDomainSetup { ApplicationBase = testBin });
-            domain.ExecuteAssembly(Path.Combine(bin, "start.exe"));
+            StartAnew();
+        }
+
+        /// <summary>Starts the root's domain anew: the program's static state starts over, as in a new process.</summary>
+        protected void StartAnew()
+        {
+            if (domain != null)
+                AppDomain.Unload(domain);
+            domain = AppDomain.CreateDomain(root, null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(typeof(TestRoot).Assembly.Location) });
+            domain.ExecuteAssembly(Path.Combine(root, "Bin", "start.exe"));
         }
 
         public void Dispose()
