@@ -1,10 +1,10 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
+using obveza.Sign;
 
 namespace obveza.Tools
 {
@@ -104,7 +104,7 @@ namespace obveza.Tools
             catch (FormatException)
             {
             }
-            if (eol < 0 || !StructuralComparisons.StructuralEqualityComparer.Equals(hash, HashCalculator.calculateHash(body)))
+            if (eol < 0 || !HashProxy.CompareHash(hash, HashCalculator.calculateHash(body)))
                 throw new ObvezaApplicationException(string.Format("Нарушена целостность данных {0}", name));
             using (XmlReader xr = XmlReader.Create(new MemoryStream(body), new XmlReaderSettings { CheckCharacters = false }))
                 return XElement.Load(xr);
