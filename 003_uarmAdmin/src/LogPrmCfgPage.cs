@@ -41,11 +41,7 @@ namespace uarm.Admin
 			Size = new Size(440, 285);
 			cbEventLog = PageControls.AddCheck(this, "Записывать события в журнал операционной системы", 15, 10);
 
-			gbSysLog = new GroupBox();
-			gbSysLog.BackColor = SystemColors.ControlLight;
-			gbSysLog.Location = new Point(10, 40);
-			gbSysLog.Size = new Size(420, 140);
-			gbSysLog.Text = "Syslog";
+			gbSysLog = PageControls.AddGroup(this, "Syslog", 10, 40, 420, 140);
 			cbSysLog = PageControls.AddCheck(gbSysLog, "Передавать записи ПВО на сервер Syslog", 15, 22);
 			cbSysLog.CheckedChanged += cb_CheckedChanged;
 			tbSysLogHost = PageControls.AddText(gbSysLog, "Сервер", 130, 50, 270);
@@ -54,17 +50,11 @@ namespace uarm.Admin
 			// The log takes "tcp" for TCP and any other value for UDP.
 			cbSysLogProtocol = PageControls.AddCombo(gbSysLog, "Протокол", 130, 106, 80, "udp", "tcp");
 			cbSysLogProtocol.SelectedIndex = 0;
-			Controls.Add(gbSysLog);
 
-			gbMail = new GroupBox();
-			gbMail.BackColor = SystemColors.ControlLight;
-			gbMail.Location = new Point(10, 190);
-			gbMail.Size = new Size(420, 85);
-			gbMail.Text = "Почта";
+			gbMail = PageControls.AddGroup(this, "Почта", 10, 190, 420, 85);
 			cbMail = PageControls.AddCheck(gbMail, "Отправлять записи ПВО по электронной почте", 15, 22);
 			cbMail.CheckedChanged += cb_CheckedChanged;
 			tbMailAddress = PageControls.AddText(gbMail, "Адрес", 130, 50, 270);
-			Controls.Add(gbMail);
 
 			Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(204)));
 			MinimumSize = new Size(440, 285);

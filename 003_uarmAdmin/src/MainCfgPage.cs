@@ -54,12 +54,8 @@ namespace uarm.Admin
 			toolTip.SetToolTip(nudCertCheckPeriod, "0 - не предупреждать");
 			toolTip.SetToolTip(nudKeyCheckPeriod, "0 - не предупреждать");
 
-			gbGates = new GroupBox();
+			gbGates = PageControls.AddGroup(this, "Точки обмена", 10, 195, 580, 140);
 			gbGates.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-			gbGates.BackColor = SystemColors.ControlLight;
-			gbGates.Location = new Point(10, 195);
-			gbGates.Size = new Size(580, 140);
-			gbGates.Text = "Точки обмена";
 			bAdd = PageControls.AddButton(gbGates, "", 10, 20, 35, b_Click);
 			bAdd.Image = Properties.Resources.plus;
 			toolTip.SetToolTip(bAdd, "Добавить точку обмена");
@@ -85,7 +81,6 @@ namespace uarm.Admin
 			lvGates.View = View.Details;
 			lvGates.DoubleClick += (sender, e) => EditGate();
 			gbGates.Controls.Add(lvGates);
-			Controls.Add(gbGates);
 
 			Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(204)));
 			MinimumSize = new Size(600, 345);

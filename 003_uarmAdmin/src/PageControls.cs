@@ -72,6 +72,17 @@ namespace uarm.Admin
 			return cb;
 		}
 
+		internal static GroupBox AddGroup(Control parent, string text, int x, int y, int width, int height)
+		{
+			GroupBox gb = new GroupBox();
+			gb.BackColor = SystemColors.ControlLight;
+			gb.Location = new Point(x, y);
+			gb.Size = new Size(width, height);
+			gb.Text = text;
+			parent.Controls.Add(gb);
+			return gb;
+		}
+
 		internal static Button AddButton(Control parent, string text, int x, int y, int width, EventHandler click)
 		{
 			Button b = new Button();
@@ -83,6 +94,27 @@ namespace uarm.Admin
 			b.Click += click;
 			parent.Controls.Add(b);
 			return b;
+		}
+
+		/// <summary>
+		/// The dialog's "Сохранить" (OK) and "Отмена" buttons at (x, y), anchored to the bottom
+		/// right, and the look the dialogs share.
+		/// </summary>
+		internal static void SetupDialog(Form dialog, int x, int y, EventHandler ok)
+		{
+			Button bOK = AddButton(dialog, "Сохранить", x, y, 100, ok);
+			bOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+			Button bCancel = AddButton(dialog, "Отмена", x + 106, y, 100, null);
+			bCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+			bCancel.DialogResult = DialogResult.Cancel;
+
+			dialog.AcceptButton = bOK;
+			dialog.CancelButton = bCancel;
+			dialog.AutoScaleMode = AutoScaleMode.None;
+			dialog.Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(204)));
+			dialog.FormBorderStyle = FormBorderStyle.FixedToolWindow;
+			dialog.ShowInTaskbar = false;
+			dialog.StartPosition = FormStartPosition.CenterParent;
 		}
 
 		/// <summary>

@@ -33,8 +33,6 @@ namespace uarm.Admin
 		internal TextBox tbAmqpHost;
 		internal NumericUpDown nudAmqpPort;
 		internal TextBox tbAmqpQueue;
-		private Button bOK;
-		private Button bCancel;
 		private ErrorProvider error;
 
 		public SourceEditDialog()
@@ -65,20 +63,8 @@ namespace uarm.Admin
 			nudAmqpPort = PageControls.AddNumber(pAmqp, "Порт", 130, 40, 1, 65535);
 			tbAmqpQueue = PageControls.AddText(pAmqp, "Очередь", 130, 70, 250);
 
-			bOK = PageControls.AddButton(this, "Сохранить", 210, 175, 100, bOK_Click);
-			bOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			bCancel = PageControls.AddButton(this, "Отмена", 316, 175, 100, null);
-			bCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			bCancel.DialogResult = DialogResult.Cancel;
-
-			AcceptButton = bOK;
-			CancelButton = bCancel;
-			AutoScaleMode = AutoScaleMode.None;
-			Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(204)));
-			FormBorderStyle = FormBorderStyle.FixedToolWindow;
+			PageControls.SetupDialog(this, 210, 175, bOK_Click);
 			Name = "SourceEditDialog";
-			ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
 			Text = "Ресурс";
 			ResumeLayout(false);
 		}

@@ -64,17 +64,6 @@ namespace uarm.Admin
 			return attr != null ? attr.Length : 32767;
 		}
 
-		private static GroupBox NewGroup(Control parent, string text, int y, int height)
-		{
-			GroupBox gb = new GroupBox();
-			gb.BackColor = SystemColors.ControlLight;
-			gb.Location = new Point(8, y);
-			gb.Size = new Size(470, height);
-			gb.Text = text;
-			parent.Controls.Add(gb);
-			return gb;
-		}
-
 		private void InitializeComponent()
 		{
 			SuspendLayout();
@@ -92,7 +81,7 @@ namespace uarm.Admin
 			// Подключение: the combo's index is the Protocol value.
 			cbProtocol = PageControls.AddCombo(tpConnection, "Протокол", 210, 10, 100, "HTTP", "MQ");
 			cbProtocol.SelectedIndexChanged += cb_CheckedChanged;
-			gbMq = NewGroup(tpConnection, "MQ", 40, 255);
+			gbMq = PageControls.AddGroup(tpConnection, "MQ", 8, 40, 470, 255);
 			tbServer = PageControls.AddText(gbMq, Resources.SvkServer, 200, 22, 250);
 			tbPort = PageControls.AddText(gbMq, "Порт", 200, 50, 80, 5);
 			tbChannel = PageControls.AddText(gbMq, "Канал", 200, 78, 250, MaxLength("Channel"));
@@ -101,7 +90,7 @@ namespace uarm.Admin
 			tbQueueFrom = PageControls.AddText(gbMq, "Очередь приема", 200, 162, 250, MaxLength("QueueFrom"));
 			tbManagerReply = PageControls.AddText(gbMq, "Менеджер очередей ответа", 200, 190, 250, ConfigValMaxLengthAttribute.MQ_ADDR_LENGTH);
 			tbQueueReply = PageControls.AddText(gbMq, "Очередь ответа", 200, 218, 250, MaxLength("QueueReply"));
-			gbHttp = NewGroup(tpConnection, "HTTP", 40, 175);
+			gbHttp = PageControls.AddGroup(tpConnection, "HTTP", 8, 40, 470, 175);
 			tbHttpServer = PageControls.AddText(gbHttp, Resources.SvkURL, 200, 22, 250, MaxLength("httpServer"));
 			tbHttpServerTo = PageControls.AddText(gbHttp, "Адрес отправки", 200, 50, 250, MaxLength("httpServerTo"));
 			tbHttpServerFrom = PageControls.AddText(gbHttp, "Адрес приема", 200, 78, 250, MaxLength("httpServerFrom"));
@@ -133,7 +122,7 @@ namespace uarm.Admin
 			tbAppUser = PageControls.AddText(tpAuth, "Пользователь", 210, 40, 250);
 			tbAppPsw = PageControls.AddText(tpAuth, "Пароль", 210, 70, 250);
 			tbAppPsw.PasswordChar = '*';
-			gbProxy = NewGroup(tpAuth, "Прокси-сервер", 105, 225);
+			gbProxy = PageControls.AddGroup(tpAuth, "Прокси-сервер", 8, 105, 470, 225);
 			cbProxyUse = PageControls.AddCheck(gbProxy, "Использовать прокси-сервер", 15, 22);
 			cbProxyUse.CheckedChanged += cb_CheckedChanged;
 			cbProxyDefault = PageControls.AddCheck(gbProxy, "Системные настройки прокси-сервера", 15, 50);

@@ -24,8 +24,6 @@ namespace uarm.Admin
 		internal TextBox tbFullName;
 		internal ComboBox cbRole;
 		private Button bUser;
-		private Button bOK;
-		private Button bCancel;
 
 		/// <summary>
 		/// Full name before the edit (UserCfgPage logs it as the old value).
@@ -74,20 +72,8 @@ namespace uarm.Admin
 			foreach (UserRole role in Roles)
 				cbRole.Items.Add(UserTools.GetUserRoleName(role));
 
-			bOK = PageControls.AddButton(this, "Сохранить", 174, 110, 100, bOK_Click);
-			bOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			bCancel = PageControls.AddButton(this, "Отмена", 280, 110, 100, null);
-			bCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-			bCancel.DialogResult = DialogResult.Cancel;
-
-			AcceptButton = bOK;
-			CancelButton = bCancel;
-			AutoScaleMode = AutoScaleMode.None;
-			Font = new Font("Microsoft Sans Serif", 9F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(204)));
-			FormBorderStyle = FormBorderStyle.FixedToolWindow;
+			PageControls.SetupDialog(this, 174, 110, bOK_Click);
 			Name = "UserDialog";
-			ShowInTaskbar = false;
-			StartPosition = FormStartPosition.CenterParent;
 			Load += UserDialog_Load;
 			ResumeLayout(false);
 		}
