@@ -97,6 +97,26 @@ namespace galvafen.Tests
         }
 
         [Fact]
+        public void IntegrityReportRefusedByTheBankSideFails()
+        {
+            Run(() =>
+            {
+                OperatorStart();
+                var gate = (UarmCfg.GatePrm)UarmCfg.GatePrmList[0];
+                gate.pointInterface.interfaceCOI = InterfaceType.SVK_HTTP;
+                gate.SvkParameters.httpServerTo = "http://127.0.0.1:41449/out";
+                gate.SvkParameters.FormatMarker = "XMLEPD";
+                gate.SvkParameters.Attempt = 1;
+                gate.SvkParameters.TimeOut = 10;
+                gate.SvkParameters.AppUser = "user";
+                gate.Save();
+                var e = Assert.Throws<IntegrityCheckerException>(() => new IntegrityChecker().sendEd997(new IntegrityCheckingResult(Ed997Enveloper.EventCode.Success)));
+                Assert.IsType<uarm.Gate.MessageSenderException>(e.InnerException);
+                ObvezaSign.Done();
+            });
+        }
+
+        [Fact]
         public void IntegrityReportWithoutAnActiveGateFails()
         {
             Run(() =>

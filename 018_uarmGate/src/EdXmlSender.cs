@@ -126,8 +126,6 @@ namespace uarm.Gate {
             IMessageSender sender = CreateSender();
             try {
 
-                // An unprocessed result is only logged as a warning and does not throw, so sendXml
-                // callers cannot tell it from success.
                 ASendResult result = sender.Put(outcoming);
                 if (result.Processed) {
                     ObvezaLog.PrintArgs(LogMsgTypes.Info, log_title, "Успешно сформировано сообщение <{0}> и отправлено в ресурс <{1}> ",
@@ -136,6 +134,7 @@ namespace uarm.Gate {
                 else {
                     ObvezaLog.PrintArgs(LogMsgTypes.Warning, log_title, "Cообщение сформировано <{0}>. Ошибка при отправке в ресурс <{1}>. {2} ",
                                                                   filename, _outResource, result.Msg);
+                    throw new MessageSenderException(result.Msg);
                 }
             }
             finally {
