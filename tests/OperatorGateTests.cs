@@ -37,12 +37,8 @@ namespace galvafen.Tests
             gate.pointInterface.interfaceClient = client;
             gate.pointInterface.interfaceCOI = bank;
             gate.pointInterface.useDIME = true;
-            // Unset, Attempt and TimeOut would be 0 (no try, no wait); with no AppUser the HTTP
-            // transport would offer the process credentials for Digest, which Mono refuses.
             gate.SvkParameters.FormatMarker = "XMLEPD";
-            gate.SvkParameters.Attempt = 1;
-            gate.SvkParameters.TimeOut = 10;
-            gate.SvkParameters.AppUser = "user";
+            OneTry(gate.SvkParameters);
             return gate;
         }
 

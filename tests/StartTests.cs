@@ -106,9 +106,7 @@ namespace galvafen.Tests
                 gate.pointInterface.interfaceCOI = InterfaceType.SVK_HTTP;
                 gate.SvkParameters.httpServerTo = "http://127.0.0.1:41449/out";
                 gate.SvkParameters.FormatMarker = "XMLEPD";
-                gate.SvkParameters.Attempt = 1;
-                gate.SvkParameters.TimeOut = 10;
-                gate.SvkParameters.AppUser = "user";
+                OneTry(gate.SvkParameters);
                 gate.Save();
                 var e = Assert.Throws<IntegrityCheckerException>(() => new IntegrityChecker().sendEd997(new IntegrityCheckingResult(Ed997Enveloper.EventCode.Success)));
                 Assert.IsType<uarm.Gate.MessageSenderException>(e.InnerException);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
 using obveza.Sign;
+using obveza.Transport;
 using uarm.Cfg;
 
 namespace galvafen.Tests
@@ -77,6 +78,17 @@ namespace galvafen.Tests
             File.WriteAllText(file, string.Concat(certs));
             Environment.SetEnvironmentVariable("SPKI_STUB_STORE", file);
             proxy.Init(true);
+        }
+
+        /// <summary>
+        /// One try with a wait: unset, Attempt and TimeOut would be 0 (no try, no wait); with no
+        /// AppUser the HTTP transport would offer the process credentials for Digest, which Mono refuses.
+        /// </summary>
+        internal static void OneTry(SvkConfig svk)
+        {
+            svk.Attempt = 1;
+            svk.TimeOut = 10;
+            svk.AppUser = "user";
         }
     }
 }

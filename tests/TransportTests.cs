@@ -51,12 +51,8 @@ namespace galvafen.Tests
 
         private static GateParameters NewGate()
         {
-            // Unset, Attempt and TimeOut would be 0 (no try, no wait); with no AppUser the transport
-            // would offer the process credentials for Digest, which Mono refuses.
             var gate = new GateParameters("test");
-            gate.SvkParameters.Attempt = 1;
-            gate.SvkParameters.TimeOut = 10;
-            gate.SvkParameters.AppUser = "user";
+            TestRoot.OneTry(gate.SvkParameters);
             return gate;
         }
 
