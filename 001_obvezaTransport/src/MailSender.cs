@@ -100,7 +100,7 @@ namespace obveza.Transport
                     int domen_name_end_index = user_name.IndexOf("\\");
                     string domain_name = domen_name_end_index >= 0 ? user_name.Substring(0, domen_name_end_index) : "";
                     
-                    client.Credentials = new NetworkCredential(user_name, Password, domain_name);
+                    client.Credentials = new NetworkCredential(user_name.Substring(domen_name_end_index + 1), Password, domain_name);
                 }
 
                 MailClient = new Transport.SmtpClient(client);
