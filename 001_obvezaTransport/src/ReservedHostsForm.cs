@@ -257,15 +257,15 @@ namespace obveza.Transport {
             if (!ValidateServerAddress(address)) 
                 return false;
 
-            // Returns true when the address already exists. In edit mode the edited row is
-            // skipped, so keeping its own value is allowed. The comparison is exact and
+            // Returns true when the address already exists. When the edit box is processed, the
+            // edited row is skipped, so keeping its own value is allowed. The comparison is exact and
             // case-sensitive after Trim.
-            if (UniqueValidation(address, _isInEditMode ? _selectedIndex : -1)) {
+            if (UniqueValidation(address, _isInEditMode && textBox == tbEdit ? _selectedIndex : -1)) {
                 ShowMessage(Resources.duplicateAddressError);
                 return false;
             }
 
-            if (_isInEditMode)
+            if (_isInEditMode && textBox == tbEdit)
                 hostsStore[_selectedIndex] = address;
             else
             {
