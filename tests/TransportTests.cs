@@ -197,6 +197,7 @@ namespace galvafen.Tests
 
             var piece = new SvkHttpInput(uri, gate, new SvkHttpReader(uri, gate.SvkParameters));
             SourceItem second = piece.GetNextItem(out result);
+            Assert.Equal(names[0], second.Filename);
             Assert.Equal("text of " + names[0], Text(second));
             piece.Delete(second);
             Assert.Null(piece.GetNextItem(out result));

@@ -104,8 +104,8 @@ namespace obveza.Transport
 				var header = response.Headers.Get("LegacyTransport-FileName");
 				if (!string.IsNullOrEmpty(header))
 				{
-					// Unlike Read, this stores the header without Base64 decoding.
-					item.Filename = header;
+					// As in Read, reverses the Base64 UTF-8 encoding used when sending.
+					item.Filename = Encoding.UTF8.GetString(Convert.FromBase64String(header));
 				}
 				var contentTypeFragment = response.Headers.Get("Content-Type")?.ToLower();
 				if (!string.IsNullOrEmpty(contentTypeFragment))
