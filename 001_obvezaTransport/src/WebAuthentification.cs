@@ -39,7 +39,7 @@ namespace obveza.Transport
                 // finally.
                 response = getUnauthorizedResponse(we, uri);
 
-                // Takes the scheme from the challenge, e.g. "NTLM" from "Negotiate, NTLM"... only
+                // Takes the scheme from the challenge, e.g. "Negotiate" from "Negotiate, NTLM"... only
                 // the first word, so "Basic realm=x" gives "Basic".
                 string AuthenticType = defineAuthentificationType(response, uri);
                 NetworkCredential credential = makeCredential(_networkAuthenticationConfig.NetUser, _networkAuthenticationConfig.DecodedNetPsw);
@@ -102,7 +102,7 @@ namespace obveza.Transport
                 throw new NetAuthentication.NetworkAuthentificationException(string.Format(c.trnsAuthFailedException, uri));
             }
 
-            int space = AuthenticType.IndexOf(' ');
+            int space = AuthenticType.IndexOfAny(new[] { ' ', ',' });
             return space >= 0 ? AuthenticType.Substring(0, space) : AuthenticType;
         }
 
