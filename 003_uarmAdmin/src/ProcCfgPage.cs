@@ -993,11 +993,11 @@ namespace uarm.Admin
 			error.SetError(sourceTextBox, "");
 			Uri uri = null;
 
-			// Tag holds the Uri from the last dialog edit and takes priority over the text. Text
-			// loaded from settings has no Tag and is parsed, so an unparsable string yields a null
+			// Tag holds the Uri from the last dialog edit and is used while the text still matches
+			// it. Other text is parsed, so an unparsable string yields a null
 			// uri.
-			if (sourceTextBox.Tag != null)
-				uri = (Uri)sourceTextBox.Tag;
+			if (sourceTextBox.Tag is Uri tagUri && tagUri.OriginalString == sourceTextBox.Text)
+				uri = tagUri;
 			else
 				Uri.TryCreate(sourceTextBox.Text, UriKind.RelativeOrAbsolute, out uri);
 
@@ -1146,6 +1146,7 @@ namespace uarm.Admin
 			cbInterfaceCOI_SelectedIndexChanged(cbInterfaceCOI, EventArgs.Empty);
 
 			// Интервал
+			nudInterval.Maximum = Math.Max(nudInterval.Maximum, gatePrm.pointInterface.Interval);
 			nudInterval.Value = Math.Max(gatePrm.pointInterface.Interval, nudInterval.Minimum);
 			
 			// Использовать DIME
