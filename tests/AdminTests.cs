@@ -96,6 +96,14 @@ namespace galvafen.Tests
             Assert.NotEqual("127.0.0.1", gate.SvkParameters.Server);
             gate.pointInterface.interfaceCOI = InterfaceType.File;
             Assert.True(page.ExitPage());
+
+            // On the service envelope page, the fixed priority alone is a change to save.
+            gate.envelope.From = "uic:4525000000";
+            var envelopePage = new SECfgPage { CfgSection = gate };
+            envelopePage.LoadPage();
+            Assert.False(envelopePage.HasChanges());
+            ((CheckBox)envelopePage.Controls.Find("cbPriority", true).Single()).Checked ^= true;
+            Assert.True(envelopePage.HasChanges());
             gate.Save();
             UarmCfg.SaveConfiguration();
 

@@ -366,6 +366,7 @@ namespace uarm.Admin {
 				this.gatePrm.envelope.From != this.tbAddressFrom.Text ||
 				this.gatePrm.envelope.Priority != this.tbPriority.Text ||
 				this.gatePrm.envelope.MessageType != this.tbMessageType.Text ||
+				this.gatePrm.envelope.PriorityFixed != this.cbPriority.Checked ||
 				this.gatePrm.envelope.UseAppMsgID != this.cbAppMsgID.Checked ||
 				this.gatePrm.envelope.UseLegacyName != this.cbLegacy.Checked ||
 				this.gatePrm.envelope.UseAckRequest != this.cbAckRequest.Checked ||
