@@ -57,10 +57,13 @@ namespace uarm.Admin
         public static DocInfoExt Preparse(string filename)
         {
             DocInfoExt docinfo = null;
+            FileStream fs = null;
 
             try
             {
                 ka = null;
+                docStream?.Dispose();
+                docStream = null;
 
                 // Escaped so that characters such as ']' or '\' cannot end or break the character
                 // class in the pattern below. An empty name also fails the match because of the
@@ -71,7 +74,7 @@ namespace uarm.Admin
 
                 // For unwrapped files this stream becomes docStream and stays open, because the
                 // Save methods read it later.
-                FileStream fs = File.OpenRead(filename);
+                fs = File.OpenRead(filename);
                 Filename = Path.GetFileName(filename);
 
                 var di = DocInquirer.GetStreamInfo(fs);
@@ -102,6 +105,7 @@ namespace uarm.Admin
                             obveza.Logs.ObvezaLog.Print(LogMsgTypes.debug, ACTION, "ЭС распаковано");
 
                             docStream = new MemoryStream(decoded);
+                            fs.Dispose();
 
                             break;
                         }
@@ -111,6 +115,7 @@ namespace uarm.Admin
                             ObvezaLog.Print(LogMsgTypes.debug, ACTION, "Выгрузка ЭС формата конверта КА");
                             Transformator.SAX1.ParseSigEnvelope(fs, ref envelope, ref ka);
                             docStream = new MemoryStream(envelope);
+                            fs.Dispose();
 
                             break;
                         }
@@ -150,6 +155,8 @@ namespace uarm.Admin
                 }
                 docinfo.docType = DocTypes.notux;
                 docinfo.result = ex.Message;
+                if (fs != docStream)
+                    fs?.Dispose();
                 xmlEd = new XmlDocument();
                 ObvezaLog.Print(LogMsgTypes.error, ACTION, ex.Message);
             }
