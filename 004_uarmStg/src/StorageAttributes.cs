@@ -238,7 +238,7 @@ namespace uarm.Stg
                 new ColumnDescription(
                     "Идентификатор записи",
                     HorizontalAlignment.Left,
-                    FieldType.Summa)
+                    FieldType.Int)
             },
             {
                 "TIMESTAMP",
