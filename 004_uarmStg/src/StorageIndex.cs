@@ -147,9 +147,15 @@ namespace uarm.Stg
                         }
                     }
 
-                    // The key stays in the table even when no RECID is left and the value becomes
-                    // "". GetIndex then returns an array holding one empty string.
-                    htIndex[key] = sb.ToString();
+                    // The key is removed when no RECID is left, so GetIndex then returns null.
+                    if (sb.Length == 0)
+                    {
+                        htIndex.Remove(key);
+                    }
+                    else
+                    {
+                        htIndex[key] = sb.ToString();
+                    }
                 }
             }
         }
