@@ -80,6 +80,12 @@ namespace obveza.Tools
 
         public void AddMessageText(string text)
         {
+            var mainForm = getInitialForm();
+            if (mainForm != null && mainForm.InvokeRequired)
+            {
+                mainForm.Invoke(new Action<string>(AddMessageText), text);
+                return;
+            }
             tbMsg.Text += text;
             Update();
         }
