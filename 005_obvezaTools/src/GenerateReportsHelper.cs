@@ -142,7 +142,7 @@ namespace obveza.Tools
                 rows.Add(strs[pp]);
             }
 
-            return strs[strs.Length - 1];
+            return strs[strs.Length - 1] + " ";
         }
 
         public static string StringToDate(string date)
