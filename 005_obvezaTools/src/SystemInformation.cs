@@ -98,9 +98,9 @@ namespace obveza.Tools
             internal ushort wProcessorArchitecture;
             internal ushort wReserved;
             internal uint dwPageSize;
-            internal UInt64 lpMinimumApplicationAddress;
-            internal UInt64 lpMaximumApplicationAddress;
-            internal uint dwActiveProcessorMask;
+            internal IntPtr lpMinimumApplicationAddress;
+            internal IntPtr lpMaximumApplicationAddress;
+            internal UIntPtr dwActiveProcessorMask;
             internal uint dwNumberOfProcessors;
             internal uint dwProcessorType;
             internal uint dwAllocationGranularity;
