@@ -312,6 +312,7 @@ namespace uarm.Gate
                                 history.record("Замена файла " + document_filename + " файлом " + ReceivedDecodedFileName + " вместо распаковки");
                                 // Moves the file back so that document_filename always holds the
                                 // final document on every path.
+                                File.Delete(document_filename);
                                 File.Move(ReceivedDecodedFileName, document_filename);
                             }
                         }
