@@ -354,7 +354,10 @@ namespace obveza.IbmMqTransport
         {
             if (!disposedValue)
             {
-                close();
+                if (disposing)
+                {
+                    close();
+                }
 
                 disposedValue = true;
             }
