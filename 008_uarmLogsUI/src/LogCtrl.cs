@@ -92,9 +92,12 @@ namespace uarm.Logs.UI
             {
                 file.Refresh();
 
-                // A changed length, including a shrink after the file is rewritten, triggers a
-                // read from the last position; the loop only sleeps when nothing changed.
-                if (file.Length != position)
+                // A shrink after the file is rewritten restarts reading from the beginning; any
+                // other changed length triggers a read from the last position; the loop only
+                // sleeps when nothing changed.
+                long length = file.Length;
+                if (length < position) position = 0L;
+                if (length != position)
                 {
                     // ReadLog seeks to offset + 32 (past the file's hash), so the header is taken off.
                     List<LogRecord> recs = LogWriter.ReadLog(path, Math.Max(0, position - 32), false);
