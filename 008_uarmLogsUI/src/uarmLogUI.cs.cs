@@ -834,6 +834,7 @@ namespace uarm.Logs.UI
                 // Skips re-showing the tip while the pointer stays where the tip was last shown.
                 if (curMousePos.X == e.X && curMousePos.Y == e.Y) return;
                 ListViewHitTestInfo ht = HitTest(e.X, e.Y);
+                if (ht.SubItem == null) { tip.Hide(this); return; }
                 // Tip text is capped at 256 characters.
                 string str = ht.SubItem.Text.Substring(0, Math.Min(256, ht.SubItem.Text.Length));
                 // A tip appears only when the text does not fit its subitem.
