@@ -27,8 +27,8 @@ namespace obveza.Print
 	    {
 		    this.lReportName.Text = CReportPrm.ReportName;
 		    this.lFont.Text = String.Format("{0},{1}", this.lFont.Font.Name, this.lFont.Font.SizeInPoints);
-		    // Load runs inside ShowDialog, after execute has already set the values. Until then
-		    // Minimum is the designer's 5, and setting a Value below Minimum throws.
+		    // Load runs inside ShowDialog, after execute has already set the values. execute
+		    // lowers Minimum first, because setting a Value below Minimum throws.
 		    this.udTop.Minimum = this.udLeft.Minimum = this.udRight.Minimum = this.udBottom.Minimum= (decimal)CPrm.MinOffset;
 	    }
 	    public static ErrCodes execute()
@@ -48,6 +48,7 @@ namespace obveza.Print
 				    pageSetup.cbPageFormat.SelectedIndex = 1;
 				    break;
 		    }
+		    pageSetup.udTop.Minimum = pageSetup.udLeft.Minimum = pageSetup.udRight.Minimum = pageSetup.udBottom.Minimum = (decimal)CPrm.MinOffset;
 		    pageSetup.udTop.Value = (decimal)CReportPrm.Top;
 		    pageSetup.udBottom.Value = (decimal)CReportPrm.Bottom;
 		    pageSetup.udLeft.Value = (decimal)CReportPrm.Left;
