@@ -118,7 +118,7 @@ namespace obveza.Print
                 }
 
                 // Самый простой вариант...
-                preparedWriter.startNewPageIfNeeded();
+                preparedWriter.startNewPageIfNeeded(1);
                 // A null LastString after skipping past the end is written as an empty line.
                 preparedWriter.writeLine(sourceReader.LastString);
             }
