@@ -461,7 +461,8 @@ namespace obveza.Print
                     ppcPreview.StartPage = switchToPage(this.Preparer.PagesCount);
                     break;
                 default:
-                    ppcPreview.StartPage = switchToPage(ReportReader.FirstPageNumber + ppcPreview.StartPage);
+                    if (ReportReader != null)
+                        ppcPreview.StartPage = switchToPage(ReportReader.FirstPageNumber + ppcPreview.StartPage);
                     break;
             }
             // The flag is cleared after every change, so it only affects the page change that
@@ -493,7 +494,7 @@ namespace obveza.Print
 
             // Returns the offset relative to the reader's first page. For example, page 12 with
             // FirstPageNumber 10 returns 2, and the status reads "12/<total>".
-            return pageNumber - ReportReader.FirstPageNumber;
+            return ReportReader != null ? pageNumber - ReportReader.FirstPageNumber : ppcPreview.StartPage;
         }
         //-------------------------------------------------
         private void miClose_Click(object sender, EventArgs e)
