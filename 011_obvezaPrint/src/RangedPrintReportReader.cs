@@ -56,7 +56,7 @@ namespace obveza.Print
 			if (Reader == null)
 			{
 				Reader = new StreamReader(CPrm.PrvFileName, Encoding);
-				_currentPageNumber = _firstPageNumber;
+				_currentPageNumber = 1;
 				if (_firstPageNumber > 1)
 				{
 					using (var pagesIndexReader = new PreparedFilePagesIndexReader(CPrm.PrvFileName + "-index"))
@@ -71,7 +71,7 @@ namespace obveza.Print
 					}
 				}
 
-				if (_currentPageNumber < 1 || _currentPageNumber > TotalPages)
+				if (_currentPageNumber < 1 || _firstPageNumber > TotalPages)
 					return false;
 			}
 			return true;
