@@ -13,7 +13,15 @@ namespace obveza.Logs
         {
         }
 
-        private MainLogsHashFile HashFile;
+        private MainLogsHashFile hashFile;
+
+        // log.hash is found through ObvezaLog.MainLogsDirectory, which Init sets after this
+        // constructor has run, so it is loaded on first use; createLogFile reloads it each call.
+        private MainLogsHashFile HashFile
+        {
+            get { return hashFile ?? (hashFile = new MainLogsHashFile(true)); }
+            set { hashFile = value; }
+        }
 
         /// <summary>
         /// Picks the next number for today, records it in log.hash, registers the name in the day
