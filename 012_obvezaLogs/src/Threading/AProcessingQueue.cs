@@ -98,6 +98,8 @@ namespace obveza.Logs.Threading
         public void Push(T parObject)
         {
             _queue.Enqueue(parObject);
+            // Сброс флага "очередь пуста" до того, как рабочий поток заберёт элемент
+            _emptyEvent.Reset();
             // Release comes after Enqueue, so a woken worker always finds an item to take.
             _queueSemaphore.Release();
         }
