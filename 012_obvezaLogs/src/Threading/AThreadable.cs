@@ -70,9 +70,13 @@ namespace obveza.Logs.Threading
 
             while (!_exit)
             {
-                // While paused, the thread blocks here. The exit flag is checked only between
-                // iterations, so a paused thread does not end until Resume.
+                // While paused, the thread blocks here. Stop releases the pause, and the exit flag
+                // is checked again before the next iteration.
                 _pauseEvent.WaitOne();
+                if (_exit)
+                {
+                    break;
+                }
                 // Returning false from an iteration ends the loop just as the exit flag does.
                 if (!_threadIteration())
                 {
@@ -114,14 +118,15 @@ namespace obveza.Logs.Threading
         /// </summary>
         public virtual void Stop()
         {
-            // Stop only raises the flag. The thread ends after its current iteration returns, so
-            // an iteration that blocks must be woken by the subclass. Any other state throws,
-            // including never started or already ended.
+            // Stop raises the flag and releases a pause. The thread ends after its current
+            // iteration returns, so an iteration that blocks must be woken by the subclass. Any
+            // other state throws, including never started or already ended.
             switch (_thread.ThreadState)
             {
                 case ThreadState.Running:
                 case ThreadState.WaitSleepJoin:
                     _exit = true;
+                    _pauseEvent.Set();
                     // Removal here is what lets the StopAllThreads loop make progress.
                     _threads.Remove(this);
                     break;
@@ -205,10 +210,10 @@ namespace obveza.Logs.Threading
         /// <param name="disposing">true, чтобы освободить управляемые и неуправляемые ресурсы; false, чтобы освободить только неуправляемые ресурсы.</param>
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && (_thread.ThreadState == ThreadState.Running || _thread.ThreadState == ThreadState.WaitSleepJoin))
             {
-                // Stop throws if the thread is neither Running nor WaitSleepJoin, so Dispose
-                // throws on a thread that was never started or has already ended.
+                // Stop throws if the thread is neither Running nor WaitSleepJoin, so it is called
+                // only for a thread in one of those states.
                 Stop();
             }
         }
@@ -220,12 +225,19 @@ namespace obveza.Logs.Threading
         /// </summary>
         public static void StopAllThreads()
         {
-            // Each Stop removes its entry, so the loop shrinks the list. An exception from Stop
-            // ends the loop and leaves the rest running.
+            // Each Stop removes its entry, so the loop shrinks the list. Threads that have already
+            // ended are dropped from the list without Stop.
             while (_threads.Count != 0)
             {
                 var thread = _threads.First();
-                thread.Stop();
+                if (thread._thread.ThreadState == ThreadState.Running || thread._thread.ThreadState == ThreadState.WaitSleepJoin)
+                {
+                    thread.Stop();
+                }
+                else
+                {
+                    _threads.Remove(thread);
+                }
                 thread.WaitUntilNotStoped();
             }
         }
