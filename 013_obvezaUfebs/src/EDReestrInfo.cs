@@ -108,6 +108,8 @@ namespace obveza.Ufebs
         {
             // The reader must already be on this element; otherwise the load fails with
             // ESerializerException.
+            if (sr.Reader.IsEmptyElement && sr.Reader.LocalName == this.elementName && sr.Reader.NamespaceURI == sr.NSMan.LookupNamespace("ed"))
+                return this;
             if (sr.Reader.LocalName == this.elementName && sr.Reader.NamespaceURI == sr.NSMan.LookupNamespace("ed"))
                 while (sr.Reader.Read())
                 {
