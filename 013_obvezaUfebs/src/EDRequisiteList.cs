@@ -42,9 +42,9 @@ namespace obveza.Ufebs
 
         public virtual object Load(BaseEDSerializer sr)
         {
-            // The expected element name is the runtime type name, so a derived class must match an
-            // element named after itself, while the loop still ends on EDRequisiteList.
-            if (BaseEDSerializer.PreCheckElement(sr, this.GetType().Name, "ed"))
+            // The expected element name is EDRequisiteList, the name Save writes, and the loop also
+            // ends on EDRequisiteList.
+            if (BaseEDSerializer.PreCheckElement(sr, "EDRequisiteList", "ed"))
             {
                 this.EDNo = sr.Reader.GetAttribute("EDNo");
                 this.EDDate = sr.Reader.GetAttribute("EDDate");
