@@ -150,6 +150,7 @@ namespace obveza.Ufebs.Envelope
                 {
                     throw new ESerializerException(Properties.Resources.errorBase64 + "\n" + ex.Message, ex);
                 }
+                Object.SetLength(Object.Position);
                 Object.Flush();
             }
         }
