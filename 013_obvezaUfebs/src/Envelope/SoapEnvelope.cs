@@ -129,6 +129,8 @@ namespace obveza.Ufebs.Envelope
             }
             else if (streamBody != null)
             {
+                if (streamBody.CanSeek)
+                    streamBody.Position = 0;
                 var reader = new XmlTextReader(streamBody);
                 // No external resources are resolved while copying the body stream.
                 reader.XmlResolver = null;
@@ -146,11 +148,14 @@ namespace obveza.Ufebs.Envelope
                 var reader = new BinaryReader(dcBody);
                 // Length needs a seekable stream. The whole content is held in memory before
                 // base64 encoding.
+                dcBody.Position = 0;
                 var buf = new byte[dcBody.Length];
-                reader.Read(buf, 0, buf.Length);
+                int total = 0, n;
+                while (total < buf.Length && (n = reader.Read(buf, total, buf.Length - total)) > 0)
+                    total += n;
 
                 xw.WriteStartElement("dc", "Object", BaseEDSerializer.NSManager.LookupNamespace("dc"));
-                xw.WriteBase64(buf, 0, buf.Length);
+                xw.WriteBase64(buf, 0, total);
                 xw.WriteEndElement();
             }
             xw.WriteEndElement(); //Body
