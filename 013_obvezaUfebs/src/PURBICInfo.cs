@@ -34,9 +34,8 @@ namespace obveza.Ufebs
                 return this;
             while (sr.Reader.Read())
             {
-                // The loop stops only on an end element with an empty local name in the ed
-                // namespace; otherwise it reads on until the reader is exhausted.
-                if (sr.Reader.NodeType == XmlNodeType.EndElement && sr.Reader.LocalName == "" && sr.Reader.NamespaceURI == sr.NSMan.LookupNamespace("ed"))
+                // The loop stops on the LimitInfo end element in the ed namespace.
+                if (sr.Reader.NodeType == XmlNodeType.EndElement && sr.Reader.LocalName == "LimitInfo" && sr.Reader.NamespaceURI == sr.NSMan.LookupNamespace("ed"))
                     break;
             }
             return this;
