@@ -50,6 +50,7 @@ namespace obveza.Ufebs
                 EDNo = sr.Reader.GetAttribute("EDNo");
 				EDDate = sr.Reader.GetAttribute("EDDate");
 				EDAuthor = sr.Reader.GetAttribute("EDAuthor");
+				EDReceiver = sr.Reader.GetAttribute("EDReceiver");
 			}
 			else
             {
