@@ -527,15 +527,19 @@ namespace obveza.Sign
             // interleave on the shared socket.
             lock (_socketLock)
             {
-                // Up to 3 attempts on the same Connection, with no reconnect between them. Any
-                // exception counts, including SignatureProxyException from an "error" reply, so a
-                // command the server rejected is sent again.
+                // Up to 3 attempts, reconnecting before each new attempt. SignatureProxyException
+                // from an "error" reply or a protocol mismatch is rethrown at once, so a command
+                // the server rejected is not sent again.
                 for (int n = 0; n < 3/* количество попыток */; n++)
                 {
                     try
                     {
                         action();
                         break;
+                    }
+                    catch (SignatureProxyException)
+                    {
+                        throw;
                     }
                     catch (Exception)
                     {
@@ -545,6 +549,8 @@ namespace obveza.Sign
                             // original stack.
                             throw;
                         }
+                        close();
+                        open();
                     }
                 }
             }
