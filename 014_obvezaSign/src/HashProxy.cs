@@ -154,7 +154,12 @@ namespace obveza.Sign
 
             byte[] input = new byte[length];
 
-            hashed_stream.Read(input, 0, (int)length);
+            int offset = 0;
+            int read;
+            while (offset < length && (read = hashed_stream.Read(input, offset, (int)length - offset)) > 0)
+            {
+                offset += read;
+            }
 
             lock (_signatureLock)
             {
