@@ -84,8 +84,8 @@ namespace obveza.Sign
                     byte[] chunk = _reader.ReadBytes(Math.Min(remaining, chunkSize));
                     if (chunk.Length == 0)
                     {
-                        // End of stream stops the loop, so the result can be shorter than count.
-                        break;
+                        // End of stream before the whole frame arrived means the frame is incomplete.
+                        throw new EndOfStreamException("Соединение закрыто до получения всех данных");
                     }
 
                     buffer.Write(chunk, 0, chunk.Length);
