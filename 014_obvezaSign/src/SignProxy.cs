@@ -112,6 +112,11 @@ namespace obveza.Sign
 
             // Only certificates with a private key and a current validity period count. More than
             // one is refused rather than one being picked.
+            if (col.Count == 0)
+            {
+                throw new SignatureProxyException(Properties.Resource.obvezaSignatureError_0xE0700046);
+            }
+
             if (col.Count > 1)
             {
                 throw new SignatureProxyException(Properties.Resource.obvezaSignCertificateDuplicationException);
