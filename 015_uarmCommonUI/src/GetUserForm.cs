@@ -205,6 +205,7 @@ namespace uarm.Common.UI
             this.Name = "GetUserForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Выбор учётной записи";
+            this.KeyPreview = true;
             this.Load += new System.EventHandler(this.GetUserForm_Load);
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.GetUserForm_KeyDown);
             this.ResumeLayout(false);
