@@ -25,6 +25,7 @@ namespace uarm.Common.UI
 		private ListViewItem _bufferedListViewItem = null;
 		private bool _isNewItemAdded   = false;
 		private bool _isEditingEscaped = false;
+		private bool _isReturnKeyConsumed = false;
 
 		#region "InitializeControl"
 
@@ -174,6 +175,7 @@ namespace uarm.Common.UI
 			editItemTextBox.Enter		+= new EventHandler(OnEnterEditItemTextBox);
 			editItemTextBox.Leave			+= new EventHandler(OnLeaveEditItemTextBox);
 			editItemTextBox.KeyPress	+= new System.Windows.Forms.KeyPressEventHandler(this.OnEditItemTextBoxKeyPress);
+			listView.KeyDown			+= new System.Windows.Forms.KeyEventHandler(this.OnListViewKeyDown);
 		}
 
 		#endregion
@@ -554,8 +556,15 @@ namespace uarm.Common.UI
 				// Marking the key as handled stops the beep and keeps the character out of the
 				// text box.
 				e.Handled = true;
+				// The key-up of this Enter reaches the list after focus moves there.
+				_isReturnKeyConsumed = !_isEditingEscaped;
 				OnLeaveEdit();
 			}
+		}
+
+		private void OnListViewKeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
+		{
+			_isReturnKeyConsumed = false;
 		}
 
 		private void OnListViewKeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
@@ -563,7 +572,10 @@ namespace uarm.Common.UI
 			switch (e.KeyCode)
 			{
 				case Keys.Return:
-					OnEdit();
+					if (_isReturnKeyConsumed)
+						_isReturnKeyConsumed = false;
+					else
+						OnEdit();
 					break;
 
 				case Keys.Insert:
