@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -28,7 +29,7 @@ namespace uarm.Common.UI
 		public int ShadowSize
 		{
 			get{return nShadowSize;}
-			set{nShadowSize = value;Invalidate();}
+			set{nShadowSize = value; if (IsHandleCreated) MeasureText(); Invalidate();}
 		}
 
 		public override string Text
@@ -44,7 +45,14 @@ namespace uarm.Common.UI
 		public bool WrapText
 		{
 			get{return bWrapText;}
-			set{bWrapText = value; Invalidate();}
+			set{bWrapText = value; if (IsHandleCreated) MeasureText(); Invalidate();}
+		}
+
+		protected override void OnResize(EventArgs e)
+		{
+			if (IsHandleCreated)
+				MeasureText();
+			base.OnResize(e);
 		}
 
 		protected override void OnPaint(PaintEventArgs e)
@@ -115,7 +123,9 @@ namespace uarm.Common.UI
 				sf.Alignment = StringAlignment.Far;
 
 			sf.FormatFlags = bWrapText ? StringFormatFlags.FitBlackBox : StringFormatFlags.NoWrap;
-			szText = gr.MeasureString(Text, Font, 0, sf);
+			int nWrapWidth = bWrapText ? (int)((this.ClientRectangle.Width - ((2 * nShadowSize) + 4)) / 1.1f) : 0;
+			szText = gr.MeasureString(Text, Font, nWrapWidth, sf);
+			gr.Dispose();
 			// Measured sizes are padded by 10 percent. For example, a width of 100 becomes 110.
 			szText.Width += (szText.Width / 10.0f);
 			szText.Height += (szText.Height / 10.0f);
@@ -130,6 +140,12 @@ namespace uarm.Common.UI
 
 			if (szExtra.Height > 0)
 				szExtra.Height = 0;
+
+			if (pntOrigin.X < szExtra.Width)
+				pntOrigin.X = szExtra.Width;
+
+			if (pntOrigin.Y < szExtra.Height)
+				pntOrigin.Y = szExtra.Height;
 
 			this.Cursor = (szExtra.Width < 0 || szExtra.Height < 0) ? Cursors.Hand : Cursors.Default;
 		}
