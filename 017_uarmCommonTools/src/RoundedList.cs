@@ -27,12 +27,15 @@ namespace uarm.Common.Tools
         /// </summary>
         public void add(T item)
         {
+            lock (ItemsLock)
+            {
             this.Items[this.NextIndex] = item;
             this.NextIndex++;
             if(this.NextIndex == this.Items.Length)
             {
                 this.Full = true;
                 this.NextIndex = 0;
+            }
             }
         }
 
