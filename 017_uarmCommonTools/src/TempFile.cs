@@ -37,11 +37,24 @@ namespace uarm.Common.Tools
         }
 
         /// <summary>
-        /// Keeps the file on disk when the stream is finalized.
+        /// Keeps the file on disk when the stream is closed, disposed or finalized.
         /// </summary>
         public void Detach()
         {
             strFileName = null;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            try
+            {
+                if (strFileName != null && File.Exists(strFileName))
+                    File.Delete(strFileName);
+            }
+            catch (Exception)
+            {
+            }
         }
     }
 
