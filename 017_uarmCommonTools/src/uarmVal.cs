@@ -238,8 +238,11 @@ namespace uarm.Common.Tools
         /// </summary>
         public static void ValidateStream(Stream s, bool bStrong)
         {
-            XmlTextReader xr = new XmlTextReader(s);
-            validate(xr, bStrong, null);
+            lock (xss)
+            {
+                XmlTextReader xr = new XmlTextReader(s);
+                validate(xr, bStrong, null);
+            }
         }
 
         public static int SchemaCount
