@@ -30,9 +30,10 @@ namespace uarm.Gate
     {
       _cancellationTokenSource = new CancellationTokenSource();
       
-      // If parsing fails, the value stays 0, and ParallelOptions rejects 0 with
-      // ArgumentOutOfRangeException. A value of -1 means unlimited.
-      int.TryParse(UarmCfg.MaxDegreeOfParallelism, out _degreeOfParallelism);
+      // If parsing fails, 1 is used, as UarmCfg does for an unset value, since ParallelOptions
+      // rejects 0 with ArgumentOutOfRangeException. A value of -1 means unlimited.
+      if (!int.TryParse(UarmCfg.MaxDegreeOfParallelism, out _degreeOfParallelism))
+        _degreeOfParallelism = 1;
       _parallelOptions = new ParallelOptions
       {
         CancellationToken = _cancellationTokenSource.Token,
