@@ -45,11 +45,12 @@ namespace obveza.Vcpia2
 		}
 
 		/// <summary>
-		/// Sends the count stored at construction, not the current collection size, so the count
-		/// and the array can disagree after OtherNames is edited.
+		/// Sends the current collection size as the count, so the count
+		/// and the array agree after OtherNames is edited.
 		/// </summary>
 		internal void _Fill(ref VcertInterop.altname_ex_t altnameex)
 		{
+			_othername_num = (uint)_othernames.Count;
 			altnameex.othername_num = _othername_num;
 			altnameex.othernames = _othernames._Get();
 		}
