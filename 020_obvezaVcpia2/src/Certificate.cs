@@ -163,6 +163,17 @@ namespace obveza.Vcpia2
 					item = (IntPtr) ( item.ToInt64() + Marshal.SizeOf(typeof(VcertInterop.extkeyusage_t)) ) ;
 				}
 			}
+			if(cert.extensionNum > 0)
+			{
+				IntPtr	item = cert.extensions;
+				for(int i = 0; i<cert.extensionNum; i++)
+				{
+					VcertInterop.extension_t	thisItemStruct = 
+						(VcertInterop.extension_t)Marshal.PtrToStructure(item, typeof(VcertInterop.extension_t));
+					_extensions.Add(new Extension(thisItemStruct));
+					item = (IntPtr) ( item.ToInt64() + Marshal.SizeOf(typeof(VcertInterop.extension_t)) ) ;
+				}
+			}
 			if(cert.certEncoded.len>0)
 			{
 				_certEncoded = new byte[cert.certEncoded.len];
