@@ -806,18 +806,19 @@ namespace obveza.Vcpia2.Interop
                 }
                 try
                 {
-                    // This always copies the full buffer length (1000 bytes), whatever the real
-                    // string length is. The terminator is found afterwards.
-                    Marshal.Copy(ptr, dataBuffer, 0, dataBuffer.Length);
+                    // Reads one byte at a time and stops at the terminator, so no byte past the
+                    // end of the string is read.
                     int count = 0;
                     // Counts the bytes before the first zero. If no zero occurs within the buffer,
                     // the text is cut at 1000 bytes.
                     for (int i = 0; i < dataBuffer.Length; i++)
                     {
-                        if (dataBuffer[i] == 0)
+                        byte b = Marshal.ReadByte(ptr, i);
+                        if (b == 0)
                         {
                             break;
                         }
+                        dataBuffer[i] = b;
                         count++;
                     }
 
