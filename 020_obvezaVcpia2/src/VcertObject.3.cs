@@ -227,6 +227,11 @@ namespace obveza.Vcpia2
 			xmlRequest = new byte[xmlData.len];
 			// Copies exactly xmlData.len bytes. A zero-length result yields an empty array.
 			Marshal.Copy (xmlData.data, xmlRequest, 0, xmlData.len);
+
+			if (xmlData.data != IntPtr.Zero)
+			{
+				VCERT_FreeMem(_contextHandle, xmlData.data);
+			}
 		}
 
 		/// <summary>
@@ -261,6 +266,7 @@ namespace obveza.Vcpia2
 
 			mem_blk_t Data = new mem_blk_t();
 			altname_ex_t Altname = new altname_ex_t();
+			bool parsed = false;
 
 			try
 			{
@@ -275,6 +281,8 @@ namespace obveza.Vcpia2
 					throw new VcertException (result);
 				}
 
+				parsed = true;
+
 				return new AltNameEx(Altname);
 			}
 			finally
@@ -284,9 +292,9 @@ namespace obveza.Vcpia2
 					Marshal.FreeHGlobal(Data.data);
 				}
 
-				// VCERT_FreeAltnameEx is called only when othername_num is nonzero. An all-default
+				// VCERT_FreeAltnameEx is called only after a successful parse. An all-default
 				// structure, as left by a failed call, is never passed to it.
-				if (Altname.othername_num != 0)
+				if (parsed)
 				{
 					VCERT_FreeAltnameEx(_contextHandle, ref Altname);
 				}
