@@ -175,7 +175,7 @@ namespace obveza.Vcpia2
     {
       checkInitialized();
       if (encrContext == null) throw new ArgumentNullException("encrContext");
-      if (Data == null || Data.Length == 0) throw new ArgumentNullException("Data");
+      if (Data == null) throw new ArgumentNullException("Data");
 
       Byte[] Crypt = null;
 
@@ -401,6 +401,8 @@ namespace obveza.Vcpia2
           // because it may include carried bytes as well as new ones.
           Marshal.Copy((IntPtr)((long)crypt.data + crypt.len - (int)last_block_len), decrContext.last_block, 0, (int)last_block_len);
         }
+        else
+          decrContext.last_block = new Byte[0];
 
         if (data.len > 0)
         {
@@ -434,6 +436,7 @@ namespace obveza.Vcpia2
         // sender.fields stays at its default, so the native result is not freed.
         if (decrResult.sender.fields > 0)
           VcertInterop.VCERT_FreeDecryptResult(this._contextHandle, decr_res_ptr);
+        if (decr_res_ptr != IntPtr.Zero) Marshal.FreeHGlobal(decr_res_ptr);
 
         DecryptParameters._Free(ref decParam);
       }
@@ -486,6 +489,7 @@ namespace obveza.Vcpia2
         // a successful read-back.
         if (decrResult.sender.fields > 0)
           VcertInterop.VCERT_FreeDecryptResult(this._contextHandle, decr_res_ptr);
+        Marshal.FreeHGlobal(decr_res_ptr);
 
         DecryptParameters._Free(ref decParam);
       }
@@ -510,10 +514,10 @@ namespace obveza.Vcpia2
         crypt.data = Marshal.AllocHGlobal(Crypt.Length);
         Marshal.Copy(Crypt, 0, crypt.data, Crypt.Length);
 
-        // The return code of this call is not checked. The result is converted whatever it
-        // returns.
-        VcertInterop.VCERT_StrEncryptedInfoMem(this._contextHandle, ref crypt,
+        // A non-zero return code is thrown as a VcertException before any conversion.
+        uint res = VcertInterop.VCERT_StrEncryptedInfoMem(this._contextHandle, ref crypt,
           out encrInfoRes);
+        if (res > 0) throw new VcertException(res);
 
         EncInfoRes = new EncryptedInfoResult(ref encrInfoRes);
       }
@@ -540,8 +544,9 @@ namespace obveza.Vcpia2
 
       try
       {
-        // The return code is not checked here either, and the free in finally always runs.
-        VcertInterop.VCERT_StrEncryptedInfoFile(_contextHandle, EncFileName, out encrInfoRes);
+        // A non-zero return code is thrown here too, and the free in finally always runs.
+        uint res = VcertInterop.VCERT_StrEncryptedInfoFile(_contextHandle, EncFileName, out encrInfoRes);
+        if (res > 0) throw new VcertException(res);
 
         EncInfoRes = new EncryptedInfoResult(ref encrInfoRes);
       }
