@@ -1144,6 +1144,11 @@ namespace obveza.Vcpia2
           throw new VcertException(ret1);
         }
         MarshalFromMemBlk(ref outBlkData, out Data);
+        if (outBlkData.data != IntPtr.Zero)
+        {
+          VcertInterop.VCERT_FreeMem(_contextHandle, outBlkData.data);
+          outBlkData = new VcertInterop.mem_blk_t();
+        }
 
         if (IsLast)
         {
@@ -1152,6 +1157,20 @@ namespace obveza.Vcpia2
           if (ret2 != (uint)VcertInterop.VcertReturn.VCERT_SUCCESS)
           {
             throw new VcertException(ret2);
+          }
+
+          byte[] finData;
+          MarshalFromMemBlk(ref outBlkData, out finData);
+          if (Data != null && finData != null)
+          {
+            byte[] joined = new byte[Data.Length + finData.Length];
+            Array.Copy(Data, 0, joined, 0, Data.Length);
+            Array.Copy(finData, 0, joined, Data.Length, finData.Length);
+            Data = joined;
+          }
+          else
+          {
+            Data = Data ?? finData;
           }
 
           MarshalFromMemBlk(ref outBlkFin, out Ocms);
