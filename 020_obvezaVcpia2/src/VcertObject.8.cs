@@ -278,6 +278,7 @@ namespace obveza.Vcpia2
                 {
                     VcertInterop.VCERT_FreeMem(_contextHandle, cmsRes.data);
                 }
+                TspRequestParameters._Free(ref tspR);
             }
 
             return cms;
@@ -840,6 +841,10 @@ namespace obveza.Vcpia2
                 }
 
                 VcertInterop.VCERT_FreePkcs7Info(this._contextHandle, ptrpkcs7info);
+                if (ptrpkcs7info != IntPtr.Zero)
+                {
+                    Marshal.FreeHGlobal(ptrpkcs7info);
+                }
             }
         }
 
@@ -882,6 +887,10 @@ namespace obveza.Vcpia2
             finally
             {
                 VcertInterop.VCERT_FreePkcs7Info(this._contextHandle, ptrpkcs7info);
+                if (ptrpkcs7info != IntPtr.Zero)
+                {
+                    Marshal.FreeHGlobal(ptrpkcs7info);
+                }
             }
         }
 #endif
