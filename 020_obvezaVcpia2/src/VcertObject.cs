@@ -547,9 +547,13 @@ namespace obveza.Vcpia2
 				SData_blk.len = SignedData.Length;
 				SData_blk.data = Marshal.AllocHGlobal(SignedData.Length);
 				Marshal.Copy(SignedData, 0, SData_blk.data, SignedData.Length);
-				// The return code of VCERT_SignedInfoMem is ignored. The result struct is
-				// converted and then freed regardless.
-				VcertInterop.VCERT_SignedInfoMem(_contextHandle, ref SData_blk, out InfoRes);
+				// A non-zero return code of VCERT_SignedInfoMem throws. The result struct is
+				// freed regardless.
+				uint err = VcertInterop.VCERT_SignedInfoMem(_contextHandle, ref SData_blk, out InfoRes);
+				if (err != 0)
+				{
+					throw new VcertException(err);
+				}
 				SigInfoRes = new SignedInfoResult(ref InfoRes);
 			}
 			finally 
@@ -576,7 +580,11 @@ namespace obveza.Vcpia2
 			VcertInterop.sign_info_result_t InfoRes = new VcertInterop.sign_info_result_t();
 			try 
 			{
-				VcertInterop.VCERT_SignedInfoFile(_contextHandle, SignedFileName, out InfoRes);
+				uint err = VcertInterop.VCERT_SignedInfoFile(_contextHandle, SignedFileName, out InfoRes);
+				if (err != 0)
+				{
+					throw new VcertException(err);
+				}
 				SigInfoRes = new SignedInfoResult(ref InfoRes);
 			}
 			finally 
