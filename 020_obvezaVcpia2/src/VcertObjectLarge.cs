@@ -616,9 +616,12 @@ namespace obveza.Vcpia2
                 crypt.data = System.Runtime.InteropServices.Marshal.AllocHGlobal(Crypt.Length);
                 System.Runtime.InteropServices.Marshal.Copy(Crypt, 0, crypt.data, Crypt.Length);
 
-                // The status of this call is not checked. The result structure is converted and
-                // freed in either case.
-                Interop.VcertInterop.VCERT_EncryptedInfoMem(_contextHandle, ref crypt, out infoResult);
+                // A non-zero status throws. The result structure is freed in either case.
+                uint _res = Interop.VcertInterop.VCERT_EncryptedInfoMem(_contextHandle, ref crypt, out infoResult);
+                if (_res != 0)
+                {
+                    throw new VcertException(_res);
+                }
                 EncInfoRes = new EncryptedInfoResult(ref infoResult);
             }
             finally
@@ -643,7 +646,11 @@ namespace obveza.Vcpia2
             Interop.VcertInterop.encrypted_info_result_t infoResult = new Interop.VcertInterop.encrypted_info_result_t();
             try
             {
-                Interop.VcertInterop.VCERT_EncryptedInfoFile(_contextHandle, EncFileName, out infoResult);
+                uint _res = Interop.VcertInterop.VCERT_EncryptedInfoFile(_contextHandle, EncFileName, out infoResult);
+                if (_res != 0)
+                {
+                    throw new VcertException(_res);
+                }
                 EncInfoRes = new EncryptedInfoResult(ref infoResult);
             }
             finally
@@ -920,6 +927,7 @@ namespace obveza.Vcpia2
                 {
                     Interop.VcertInterop.VCERT_FreeDecryptResult(_contextHandle, hResult);
                 }
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(hResult);
                 DecryptParameters._Free(ref d_param);
             }
         }
@@ -962,6 +970,8 @@ namespace obveza.Vcpia2
                 {
                     throw new VcertException(_res);
                 }
+                d_result = (Interop.VcertInterop.decrypt_result_t)System.Runtime.InteropServices.Marshal.PtrToStructure(hResult,
+                    typeof(Interop.VcertInterop.decrypt_result_t));
 
                 result = new byte[data.len];
                 System.Runtime.InteropServices.Marshal.Copy(data.data, result, 0, data.len);
@@ -976,6 +986,11 @@ namespace obveza.Vcpia2
                 {
                     Interop.VcertInterop.VCERT_FreeMem(_contextHandle, data.data);
                 }
+                if (d_result.sender.fields != 0)
+                {
+                    Interop.VcertInterop.VCERT_FreeDecryptResult(_contextHandle, hResult);
+                }
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(hResult);
                 DecryptParameters._Free(ref d_param);
             }
             return result;
