@@ -196,6 +196,10 @@ namespace obveza.Vcpia2
             {
                 param.flag |= 2048u;
             }
+            if ((_flags & VerifyFlags.NoAttachedCertificate) != 0)
+            {
+                param.flag |= 4096u;
+            }
             if ((_flags & VerifyFlags.UseRevocationTime) != 0)
             {
                 param.flag |= 8192u;
