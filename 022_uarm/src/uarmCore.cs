@@ -911,7 +911,7 @@ namespace uarm
                                 if (subDir.Exists)
                                     subDir.Delete(true);
                             foreach (FileInfo curFile in curDir.GetFiles())
-                                if (FileOperations.touchFile(curFile.ToString(), true, FileShare.None, 10))
+                                if (FileOperations.touchFile(curFile.FullName, true, FileShare.None, 10))
                                     curFile.Delete();
                         }
                         MessageBox.Show("Выполнена процедура восстановления целостности ПВО", "Восстановление ПВО", MessageBoxButtons.OK, MessageBoxIcon.Information);
