@@ -236,8 +236,15 @@ namespace uarm.Oper
 		private void WaitBoxTick(Object obj)
 		{
 			// The timer callback runs off the UI thread, so WaitBox.Step is marshalled through
-			// Invoke.
-			this.Invoke(new MethodInvoker(WaitBox.Step));
+			// Invoke. Dispose does not stop a tick already queued, so one that comes after the
+			// window's handle is gone is dropped.
+			try
+			{
+				this.Invoke(new MethodInvoker(WaitBox.Step));
+			}
+			catch (InvalidOperationException)
+			{
+			}
 		}
 		private void bExit_Click(object sender, EventArgs e)
 		{
