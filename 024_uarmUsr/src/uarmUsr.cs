@@ -23,8 +23,8 @@ namespace uarm.Usr
         private static class DirectoryRights
         {
             /// <summary>
-            /// Required rights sets used by CheckFileSystemRight. A directory passes only if its
-            /// rule holds every bit of the required set.
+            /// Required rights sets used by CheckFileSystemRight. A directory passes only if the
+            /// current user's effective rights hold every bit of the required set.
             /// </summary>
             public static readonly FileSystemRights FULL =
                                                         FileSystemRights.FullControl;
@@ -226,8 +226,8 @@ namespace uarm.Usr
         {
             List<UserInfo> _users = new List<UserInfo>();
 
-                // Any read or parse error is logged and yields the records read so far. This may
-                // be an empty list, which checkUserIntergrity1 treats as an integrity failure.
+                // Any read or parse error is logged and yields an empty list, which
+                // checkUserIntergrity1 treats as an integrity failure.
                 try
                 {
                     using (FileStream fin = System.IO.File.OpenRead(filename))
@@ -268,6 +268,7 @@ namespace uarm.Usr
                 }
                 catch (Exception x)
                 {
+                    _users.Clear();
                     ObvezaLog.Print(LogMsgTypes.LOGMSG_ERROR, "Проверка целостности УЗП", x.Message);
                 }
                 return _users;
@@ -738,24 +739,39 @@ namespace uarm.Usr
             if (dsTmp != null)
             {
                 AuthorizationRuleCollection arc =
-                    dsTmp.GetAccessRules(true, true, typeof(System.Security.Principal.NTAccount));
+                    dsTmp.GetAccessRules(true, true, typeof(System.Security.Principal.SecurityIdentifier));
 
-                // Rules include inherited ones and are resolved to NTAccount names.
+                WindowsIdentity wiCur = WindowsIdentity.GetCurrent();
+                FileSystemRights rAllow = 0;
+                FileSystemRights rDeny = 0;
+
+                // Rules include inherited ones and are resolved to security identifiers. Only rules
+                // for the current user or one of its groups that apply to the directory itself count.
                 foreach (AuthorizationRule ar in arc)
                 {
                     if (ar is FileSystemAccessRule)
                     {
                         FileSystemAccessRule fsarTmp = (FileSystemAccessRule)ar;
 
-                        rightsCurr = fsarTmp.FileSystemRights;
+                        if ((fsarTmp.PropagationFlags & PropagationFlags.InheritOnly) != 0)
+                            continue;
 
-                        // Only the first file-system rule is examined, whatever identity or
-                        // allow/deny type it has. It passes when that rule's rights contain every
-                        // required bit. For example, FullControl contains RWD, so it passes, while
-                        // Read lacks WriteData, so it fails.
-                        return ((rightsCurr | rights) == rightsCurr);
+                        if (!ar.IdentityReference.Equals(wiCur.User) &&
+                            (wiCur.Groups == null || !wiCur.Groups.Contains(ar.IdentityReference)))
+                            continue;
+
+                        if (fsarTmp.AccessControlType == AccessControlType.Deny)
+                            rDeny |= fsarTmp.FileSystemRights;
+                        else
+                            rAllow |= fsarTmp.FileSystemRights;
                     }
                 }
+
+                rightsCurr = rAllow & ~rDeny;
+
+                // It passes when the effective rights contain every required bit. For example,
+                // FullControl contains RWD, so it passes, while Read lacks WriteData, so it fails.
+                return ((rightsCurr | rights) == rightsCurr);
             }
 
             return false;
