@@ -75,6 +75,7 @@ namespace obveza.Vcpia2
                 // must be released through VCERT_FreeDecryptResult.
                 if (decRes.sender.fields != 0)
                     VcertInterop.VCERT_FreeDecryptResult(_contextHandle, pDecRes);
+                Marshal.FreeHGlobal(pDecRes);
 
                 // Parameter memory prepared by _Fill is released on every path, including when the
                 // native call fails.
@@ -219,6 +220,7 @@ namespace obveza.Vcpia2
 
                 if (decRes.sender.fields != 0)
                     VcertInterop.VCERT_FreeDecryptResult(_contextHandle, pDecRes);
+                Marshal.FreeHGlobal(pDecRes);
 
                 DecryptParameters._Free(ref decParam);
             }
@@ -615,6 +617,7 @@ namespace obveza.Vcpia2
 
                 if (decRes.sender.fields != 0)
                     VcertInterop.VCERT_FreeDecryptResult(_contextHandle, ptrDecRes);
+                Marshal.FreeHGlobal(ptrDecRes);
 
                 DecryptParameters._Free(ref decParam);
             }
@@ -671,6 +674,7 @@ namespace obveza.Vcpia2
 
                 if (decRes.sender.fields != 0)
                     VcertInterop.VCERT_FreeDecryptResult(_contextHandle, ptrDecRes);
+                Marshal.FreeHGlobal(ptrDecRes);
 
                 DecryptParameters._Free(ref decParam);
             }
