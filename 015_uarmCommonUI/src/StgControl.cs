@@ -1504,8 +1504,8 @@ namespace uarm.Common.UI
 				{
 
 					ListViewHitTestInfo lvht = lvStorage.HitTest(pnt);
-					string text = lvht.SubItem.Text;
-					if (!TestWidth(text, lvht.SubItem.Bounds.Width))
+					string text = lvht.SubItem?.Text;
+					if (text != null && !TestWidth(text, lvht.SubItem.Bounds.Width))
 					strWinTipText = text;
 				}
 				if (strWinTipText!="")
