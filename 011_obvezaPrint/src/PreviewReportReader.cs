@@ -51,7 +51,7 @@ namespace obveza.Print
 			if (Reader == null)
 			{
 				Reader = new StreamReader(CPrm.PrvFileName, Encoding);
-				_currentPageNumber = FirstPageNumber;
+				_currentPageNumber = 1;
 				if (FirstPageNumber > 1)
 				{
 					using (var pagesIndexReader = new PreparedFilePagesIndexReader(CPrm.PrvFileName + "-index"))
