@@ -9,8 +9,8 @@ using Xunit;
 namespace galvafen.Tests
 {
     /// <summary>
-    /// 007's MQ connection on the folder-backed amqmdnet stand-in (root AMQMDNET_ROOT, one folder
-    /// per "host(port)", queue manager and queue).
+    /// obvezaIbmMqTransport's MQ connection on the folder-backed amqmdnet stand-in (root
+    /// AMQMDNET_ROOT, one folder per "host(port)", queue manager and queue).
     /// </summary>
     public class IbmMqTransportTests
     {
