@@ -58,7 +58,7 @@ namespace uarm.Gate
                     if (!DocType.IsSOAP(di.docType))
                         throw new ProcessingException("0010", "Файл недопустимого типа. Ожидается сообщение в служебном конверте");
 
-                    // 20141106. Добавлена проверка кодировки
+                    // Проверка кодировки
                     if (di.encoding.CodePage != 1251 &&
                         di.encoding.CodePage != System.Text.Encoding.UTF8.CodePage)
                         throw new ProcessingException("1200", String.Format("Недопустимая кодировка сообщения в файле {0}. Должно быть 'Windows-1251' или 'UTF-8'", filename));

@@ -235,7 +235,7 @@ namespace uarm.Gate
         {
             DocInfo13 doc_info13 = new DocInfo13();
 
-            // 20141023 ОКР-СБИС. Делаем из всех документов тип "1"
+            // Делаем из всех документов тип "1"
             doc_info13.DocFormat = "1";
 
             doc_info13.DocType = di.docTypeName;
@@ -262,7 +262,7 @@ namespace uarm.Gate
                 AOutcomingMessage items = _gate.MakeItemForOut(moveFilename);
                 items.Data = Stream.ToArray();
 
-                // 20140818 ОКР-СБИС. Вариант подкаталога выполняется для каталога. В зависимости от настроек этот вариант совместим с вариантом Выходной ресурс = * ;
+                // Вариант подкаталога выполняется для каталога. В зависимости от настроек этот вариант совместим с вариантом Выходной ресурс = * ;
                 FileSender os = _gate.OutputChannel.Output as FileSender;
                 if (os != null)
                     os.SubFolder = OutSubDir;
