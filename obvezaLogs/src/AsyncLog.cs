@@ -204,7 +204,7 @@ namespace obveza.Logs
 		/// Выталкивание из очереди
 		/// </summary>
 		/// <returns></returns>
-		internal LogRecord Peek()
+		internal LogRecord Dequeue()
 		{
 			if (queLog.Count > 0 )
 				return (LogRecord) queLog.Dequeue();
@@ -961,7 +961,7 @@ namespace obveza.Logs
                     {
                         _syslog = new SyslogManager(_senderSyslog, new SyslogRfc5424MessageSerializer(), 10);
                         _syslog.Start();
-                        _syslog.WaitUntilNotStarted(-1);
+                        _syslog.WaitUntilStarted(-1);
                     }
                 }
                 catch (Exception esyslog)
@@ -1027,7 +1027,7 @@ namespace obveza.Logs
                 if (_syslog != null)
                 {
                     _syslog.Stop();
-                    _syslog.WaitUntilNotStoped(10000);
+                    _syslog.WaitUntilStopped(10000);
                 }
             }
 
@@ -1179,7 +1179,7 @@ namespace obveza.Logs
 			int iBufferSize = 0;
 			LogRecord recCurrent = null;
 			// выбираем из очереди по мере поступления записи
-			while ((recCurrent = _logQueue.Peek()) != null)
+			while ((recCurrent = _logQueue.Dequeue()) != null)
 			{
 				arrRecs.Add(recCurrent);
 				// столько записей соберем
@@ -1218,11 +1218,11 @@ namespace obveza.Logs
                             _syslog.Push(message);
                         }
                     }
-                    catch (Exception exciswlogl)
+                    catch (Exception esyslog)
                     {
                         string source = "SysLog";
                         PrintArgs(LogMsgTypes.Error, source, Logs.Properties.Resource.obvezaLogCriticalErrorException,
-                            source, exciswlogl.Message);
+                            source, esyslog.Message);
                     }
 				}
             }

@@ -121,17 +121,17 @@ namespace obveza.Logs
         }
 
         /// <summary>
-        /// Keeps only the counters whose dates are in di and drops all others. Any failure returns
-        /// false rather than throwing.
+        /// Keeps only the counters whose dates are in keptDates and drops all others. Any failure
+        /// returns false rather than throwing.
         /// </summary>
-        public Boolean HillLogHash(List<string> di)
+        public Boolean HealLogHash(List<string> keptDates)
         {
             try
             {
                 mtx.WaitOne();
                 HashFile.deleteHashLines(delegate(string date)
                                              {
-                                                 return !di.Contains(date);
+                                                 return !keptDates.Contains(date);
                                              });
                 return true;
             }

@@ -28,7 +28,7 @@ namespace obveza.Transport
 		public override List<SourceItem> browse()
 		{
 			List<SourceItem> sources = new List<SourceItem>();
-			for (long pps = attempCount; pps > 0; pps--)
+			for (long ntry = attempCount; ntry > 0; ntry--)
 			{
 				try
 				{
@@ -45,7 +45,7 @@ namespace obveza.Transport
 				{
 					ObvezaLog.Print(LogMsgTypes.err, gateName + " : wmq.browse", exception.Message);
 					ObvezaLog.Print(LogMsgTypes.trace, gateName + " - wmq.browse", exception.ToString());
-					if (pps > 1)
+					if (ntry > 1)
 					{
 						// On shutdown, whatever was gathered so far is returned, possibly an empty
 						// list.
@@ -69,7 +69,7 @@ namespace obveza.Transport
 			var result = new GetMessageDataResult();
 			// Data starts empty so a failed read leaves no stale bytes.
 			item.Data = new byte[0];
-			for (var pps = attempCount; pps > 0; pps--)
+			for (var ntry = attempCount; ntry > 0; ntry--)
 			{
 				try
 				{
@@ -82,7 +82,7 @@ namespace obveza.Transport
 				{
 					ObvezaLog.Print(LogMsgTypes.err, gateName + " : wmq.getData", exception.Message);
 					ObvezaLog.Print(LogMsgTypes.trace, gateName + " - wmq.getData", exception.ToString());
-					if (pps > 1)
+					if (ntry > 1)
 					{
 						if (waitOrTerminate(5))
 							return result;
@@ -96,7 +96,7 @@ namespace obveza.Transport
 
 		public override void Delete(SourceItem item)
 		{
-			for (var pps = attempCount; pps > 0; pps--)
+			for (var ntry = attempCount; ntry > 0; ntry--)
 			{
 				try
 				{
@@ -106,7 +106,7 @@ namespace obveza.Transport
 				{
 					ObvezaLog.Print(LogMsgTypes.err, gateName + " : wmq.delete", exception.Message);
 					ObvezaLog.Print(LogMsgTypes.trace, gateName + " - wmq.delete", exception.ToString());
-					if (pps > 1)
+					if (ntry > 1)
 					{
 						if (waitOrTerminate(5))
 							break;

@@ -91,7 +91,7 @@ namespace obveza.Transport
 					_connectionParameters.Timeout));
 
 				// GetResponse throws WebException for error statuses, which is handled below.
-				response = (HttpWebResponse)сreateRequest(connectionUrl).GetResponse();
+				response = (HttpWebResponse)createRequest(connectionUrl).GetResponse();
 
 				addAlertText("\r\nResponse.StatusCode = " + response.StatusCode.ToString());
 				addAlertText(Resources.SvkStatusSuccess);
@@ -144,7 +144,7 @@ namespace obveza.Transport
 			addAlertText(string.Format(Resources.SvkStatusAuthRequired, connectionHost, method));
 		}
 
-		private HttpWebRequest сreateRequest(string connectionUrl)
+		private HttpWebRequest createRequest(string connectionUrl)
 		{
 			Uri u = new Uri(connectionUrl);
 			NetworkCredential httpCredentials = null;

@@ -25,7 +25,7 @@ namespace obveza.Transport
 		{
 			// Tries up to attempCount times, waiting 5 between tries; a false return from
 			// Reader.Delete still counts as done.
-			for (var pps = attempCount; pps > 0; pps--)
+			for (var ntry = attempCount; ntry > 0; ntry--)
 			{
 				try
 				{
@@ -35,7 +35,7 @@ namespace obveza.Transport
 				{
 					ObvezaLog.Print(LogMsgTypes.err, gateName + " : wmq.delete", exception.Message);
 					ObvezaLog.Print(LogMsgTypes.trace, gateName + " - wmq.delete", exception.ToString());
-					if (pps > 1)
+					if (ntry > 1)
 					{
 						// A true result means shutdown was asked for, so retrying stops.
 						if (waitOrTerminate(5))

@@ -33,7 +33,7 @@ namespace obveza.Transport
 				// loop, so its IO errors reach the caller.
 				item.Data = File.ReadAllBytes(item.Id);
 			}
-			for (var pps = attempCount; pps > 0; pps--)
+			for (var ntry = attempCount; ntry > 0; ntry--)
 			{
 				try
 				{
@@ -49,7 +49,7 @@ namespace obveza.Transport
 					ObvezaLog.Print(LogMsgTypes.trace, gateName + " - wmq.put", exception.ToString());
 					// Msg keeps the latest exception text even if a later try succeeds.
 					result.Msg = exception.ToString();
-					if (pps > 1)
+					if (ntry > 1)
 					{
 						if (waitOrTerminate(5))
 							return result;

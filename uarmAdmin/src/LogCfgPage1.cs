@@ -1399,7 +1399,7 @@ namespace uarm.Admin
             {
                 lsFolders.Add(diritem.Name);
             }
-            (ObvezaLog.MainLogsDirectory as HashedMainLogsDirectory).HillLogHash(lsFolders);
+            (ObvezaLog.MainLogsDirectory as HashedMainLogsDirectory).HealLogHash(lsFolders);
             if (!error_hashes_exists)
             {
                 ObvezaLog.startNewLog();

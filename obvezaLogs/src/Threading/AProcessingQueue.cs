@@ -42,7 +42,7 @@ namespace obveza.Logs.Threading
         /// <inheritdoc />
         protected override bool _threadIteration()
         {
-            // Raised just before the worker blocks, so a caller of WaitUntilNotEmpty is released
+            // Raised just before the worker blocks, so a caller of WaitUntilEmpty is released
             // only once every pushed item has been taken.
             if (_queue.Count == 0)
             {
@@ -84,7 +84,7 @@ namespace obveza.Logs.Threading
         /// </summary>
         /// <param name="parTimeout">таймаут в мс</param>
         /// <returns>true - очередь пуста; false - очередь не пуста</returns>
-        public bool WaitUntilNotEmpty(int parTimeout = -1)
+        public bool WaitUntilEmpty(int parTimeout = -1)
         {
             // This is an AutoResetEvent, so one signal releases only one waiting caller. The call
             // returns false when the timeout ends first.

@@ -64,7 +64,7 @@ namespace obveza.Logs.Threading
         /// </summary>
         private void _threadProcess()
         {
-            // Set before the first iteration, so WaitUntilNotStarted returns once the thread body
+            // Set before the first iteration, so WaitUntilStarted returns once the thread body
             // has begun.
             _startEvent.Set();
 
@@ -84,7 +84,7 @@ namespace obveza.Logs.Threading
                 }
             }
 
-            // Set on every normal exit from the loop. WaitUntilNotStoped waits for it.
+            // Set on every normal exit from the loop. WaitUntilStopped waits for it.
             _stopEvent.Set();
         }
 
@@ -162,7 +162,7 @@ namespace obveza.Logs.Threading
         /// </summary>
         /// <param name="parTimeout">таймаут в мс</param>
         /// <returns>true - поток запущен; false - поток запустить не удалось</returns>
-        public bool WaitUntilNotStarted(int parTimeout = -1)
+        public bool WaitUntilStarted(int parTimeout = -1)
         {
             return _startEvent.WaitOne(parTimeout);
         }
@@ -171,7 +171,7 @@ namespace obveza.Logs.Threading
         /// Ждет, пока поток будет остановлен.
         /// </summary>
         /// <param name="parTimeout">таймаут в мс</param>
-        public void WaitUntilNotStoped(int parTimeout = -1)
+        public void WaitUntilStopped(int parTimeout = -1)
         {
             _stopEvent.WaitOne(parTimeout);
 
@@ -238,7 +238,7 @@ namespace obveza.Logs.Threading
                 {
                     _threads.Remove(thread);
                 }
-                thread.WaitUntilNotStoped();
+                thread.WaitUntilStopped();
             }
         }
     }

@@ -16,7 +16,7 @@ namespace obveza.Transport.Amqp
         /// The URI path must have exactly two segments, the root and the queue name, e.g. "/" and
         /// "queue1".
         /// </summary>
-        public const int AQMP_URI_SEGMENT_QUANTITY = 2;
+        public const int AMQP_URI_SEGMENT_QUANTITY = 2;
 
         public const string AMQP_SCHEME = "amqp";
         public const string AMQP_SSL_SCHEME = "amqps";
@@ -43,7 +43,7 @@ namespace obveza.Transport.Amqp
             
             // The scheme is compared in lower case, so "AMQPS" is accepted too.
             if (!_validProtocolScheme.Contains(sourceUri.Scheme.ToLowerInvariant()) ||
-                sourceUri.Segments.Length != AQMP_URI_SEGMENT_QUANTITY)
+                sourceUri.Segments.Length != AMQP_URI_SEGMENT_QUANTITY)
             {
                 throw new TransportException(String.Format(Properties.Resources.trnsWrongUriUsageException, sourceUri));
             }

@@ -8,7 +8,7 @@ namespace obveza.Logs.SysLog.Serialization
         /// <summary>
         /// Подсчет приоритета для сообщения.
         /// </summary>
-        /// <param name="facility">Фантиль сообщения</param>
+        /// <param name="facility">Источник сообщения (FACILITY)</param>
         /// <param name="severity">Критичность сообщения</param>
         /// <returns>Значение приоритета сообщения</returns>
         protected virtual int calculatePriority(Facility facility, Severity severity)
