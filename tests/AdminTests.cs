@@ -201,7 +201,7 @@ namespace galvafen.Tests
             edit.cbRole.SelectedIndex = 1;
             edit.bOK_Click(null, EventArgs.Empty);
             Assert.True(uarmUsr.UpdUser(edit.UI));
-            Assert.Equal("Безопасник", edit.OldUserName);
+            Assert.Equal("Безопасник", edit.OldFullName);
 
             UserInfo aib = uarmUsr.GetUser("AIB");
             Assert.Equal(UserRole.AIB, aib.Role);

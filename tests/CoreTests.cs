@@ -105,7 +105,7 @@ namespace galvafen.Tests
             UarmStg.Create(UarmCfg.Directories.Common.Bin);
             UarmStg.InitInternalStg();
             Assert.Equal(new[] { "OPER" }, uarmUsr.Init(false));
-            Assert.False(uarmUsr.checkUserIntergrity1());
+            Assert.False(uarmUsr.checkUserFileIntegrity());
             UarmStg.Done(null);
         });
 

@@ -14,9 +14,10 @@ namespace obveza.Print
 		public int LinesPerPage { get; protected set; }
 		public bool IsNeedInit { get; protected set; } = true;
 		/// <summary>
-		/// Margins are divided by this to get page units: a margin of 20 becomes about 78.7.
+		/// Margins in millimetres are divided by this to get page units (hundredths of an inch): a
+		/// margin of 20 becomes about 78.7.
 		/// </summary>
-		protected const float punkt = 0.254f;
+		protected const float mmPerHundredthInch = 0.254f;
 		protected readonly IEventStringPrinter StringPrinter;
 		protected readonly Encoding Encoding;
 		protected StreamReader Reader;

@@ -13,13 +13,13 @@ namespace obveza.Print
 		{
 			FontHeight = fontHeight;
 
-			float bottomMargin = CReportPrm.Bottom / punkt;
-			float left_margin = CReportPrm.Left / punkt;
+			float bottomMargin = CReportPrm.Bottom / mmPerHundredthInch;
+			float left_margin = CReportPrm.Left / mmPerHundredthInch;
 
 			// The printable area offset is subtracted because printing coordinates start at that
 			// area's corner. XPos is truncated to whole units.
 			XPos = (int)(left_margin - pageSettings.PrintableArea.Left);
-			TopMargin = CReportPrm.Top / punkt - pageSettings.PrintableArea.Top;
+			TopMargin = CReportPrm.Top / mmPerHundredthInch - pageSettings.PrintableArea.Top;
 
 			// Landscape uses the width because PaperSize keeps portrait values. Example: height
 			// 1169, top 78.7, bottom 39.4, font height 16 gives 65.68 + 0.1, which is 65, minus 1,

@@ -36,9 +36,9 @@ namespace obveza.Print
 
 			// Unlike the printing readers, printable area offsets are not subtracted, and no page
 			// file is prepared here.
-			TopMargin = CReportPrm.Top / punkt;
-			float bottomMargin = CReportPrm.Bottom / punkt;
-			float left_margin = CReportPrm.Left / punkt;
+			TopMargin = CReportPrm.Top / mmPerHundredthInch;
+			float bottomMargin = CReportPrm.Bottom / mmPerHundredthInch;
+			float left_margin = CReportPrm.Left / mmPerHundredthInch;
 
 			XPos = (int)left_margin;
 			LinesPerPage = ((int)((((pageSettings.Landscape ? pageSettings.PaperSize.Width : pageSettings.PaperSize.Height) - TopMargin - bottomMargin) / FontHeight) + 0.1F)) - 1;

@@ -25,11 +25,11 @@ namespace obveza.Print
 		{
 			FontHeight = fontHeight;
 
-			float bottomMargin = CReportPrm.Bottom / punkt;
-			float left_margin = CReportPrm.Left / punkt;
+			float bottomMargin = CReportPrm.Bottom / mmPerHundredthInch;
+			float left_margin = CReportPrm.Left / mmPerHundredthInch;
 
 			XPos = (int)(left_margin - pageSettings.PrintableArea.Left);
-			TopMargin = CReportPrm.Top / punkt - pageSettings.PrintableArea.Top;
+			TopMargin = CReportPrm.Top / mmPerHundredthInch - pageSettings.PrintableArea.Top;
 
 			LinesPerPage = ((int)((((pageSettings.Landscape ? pageSettings.PaperSize.Width : pageSettings.PaperSize.Height) - TopMargin - bottomMargin) / FontHeight) + 0.1F)) - 1;
 

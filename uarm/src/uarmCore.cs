@@ -975,7 +975,7 @@ namespace uarm
             try
             {
                 Int32 countAll = 0;
-                Int32 countCrepted = 0;
+                Int32 countCorrupted = 0;
                 Int32 countMissing = 0;
 
                 WaitBox.Show("Выполняется проверка целостности ПВО", 0);
@@ -1002,7 +1002,7 @@ namespace uarm
                     else if (!File.Exists(dirDate.HashName))
                     {
                         ObvezaLog.PrintLogRecovery("Файл описания для {0} не найден.", date);
-                        countCrepted++;
+                        countCorrupted++;
                     }
                     else
                     {
@@ -1039,9 +1039,9 @@ namespace uarm
 
                 // Only missing files and missing hash files count. Files that fail the check are
                 // handled by the exception path instead.
-                Boolean ret = (countCrepted != 0 || countMissing != 0);
+                Boolean ret = (countCorrupted != 0 || countMissing != 0);
                 ObvezaLog.PrintLogRecovery(String.Format("Проверка целостности ПВО: Всего файлов: {0}, Нарушено файлов: {1}, Отсутствует файлов: {2}",
-                                                                countAll, countCrepted, countMissing));
+                                                                countAll, countCorrupted, countMissing));
 
                 if (!ret)
                     MessageBox.Show("Целостность ПВО проверена. Ошибок нет.", "Восстановление ПВО", MessageBoxButtons.OK, MessageBoxIcon.Information);

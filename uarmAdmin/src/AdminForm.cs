@@ -59,7 +59,7 @@ namespace uarm.Admin
         private RksCfgPage rksCfgPage;
         private IntegrityCfgPage integrityCfgPage;
         private MainCfgPage mainCfgPage;
-        private LogCfgPage1 logCfgPage1;
+        private LogCfgPage logCfgPage1;
         private LogPrmCfgPage logPrmCfgPage;
         #endregion
 
@@ -221,7 +221,7 @@ namespace uarm.Admin
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(AdminForm));
-            logCfgPage1 = new uarm.Admin.LogCfgPage1();
+            logCfgPage1 = new uarm.Admin.LogCfgPage();
             integrityCfgPage = new uarm.Admin.IntegrityCfgPage();
             rksCfgPage = new uarm.Admin.RksCfgPage();
             userCfgPage = new uarm.Admin.UserCfgPage();

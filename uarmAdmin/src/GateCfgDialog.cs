@@ -24,7 +24,7 @@ namespace uarm.Admin
         private SvkCfgPage svkCfgPage;
         private ConfigView configView;
         private SignCfgPage signCfgPage;
-        private NotifyCfgPage1 notifyCfgPage;
+        private NotifyCfgPage notifyCfgPage;
         private SECfgPage seCfgPage1;
 
         OKControl okControl = new OKControl();
@@ -155,7 +155,7 @@ namespace uarm.Admin
             this.svkCfgPage = new SvkCfgPage();
             this.configView = new ConfigView();
             this.signCfgPage = new SignCfgPage();
-            this.notifyCfgPage = new NotifyCfgPage1();
+            this.notifyCfgPage = new NotifyCfgPage();
             this.seCfgPage1 = new SECfgPage();
             this.SuspendLayout();
             // 

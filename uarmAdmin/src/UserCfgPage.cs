@@ -335,7 +335,7 @@ public class UserCfgPage : ConfigPage {
 			if (isAdmin) {
 				ObvezaLog.PrintArgs(LogMsgTypes.Information, "Изменение данных персонала",
 					"Представитель персонала '{0}': полное имя - <{1}> замено на <{2}>",
-					ud.UI.UserName, ud.OldUserName, ud.UI.FullName);
+					ud.UI.UserName, ud.OldFullName, ud.UI.FullName);
 			} else {
 				ObvezaLog.PrintArgs(LogMsgTypes.Information, "Изменение данных персонала",
 					"Представитель персонала '{0}': роль - <{1}> заменена на <{2}>",

@@ -28,7 +28,7 @@ namespace uarm.Admin
 		/// <summary>
 		/// Full name before the edit (UserCfgPage logs it as the old value).
 		/// </summary>
-		public string OldUserName { get; private set; }
+		public string OldFullName { get; private set; }
 
 		/// <summary>
 		/// Name of the role before the edit.
@@ -45,7 +45,7 @@ namespace uarm.Admin
 			set
 			{
 				ui = value;
-				OldUserName = ui.FullName;
+				OldFullName = ui.FullName;
 				OldRole = UserTools.GetUserRoleName(ui.Role);
 			}
 		}

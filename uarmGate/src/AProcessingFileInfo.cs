@@ -101,9 +101,9 @@ namespace uarm.Gate {
       string itemDestination, string fileToCopy) {
       bool isFiledCopied = false;
 
-      var historyPrepareMessageAndCreateYMLFileItem = new HistoryLevel(
+      var historyCopyFile = new HistoryLevel(
         $"Передача информационного сообщения из файла {fileToCopy} в выходной ресурс обработчика", this);
-      historyPrepareMessageAndCreateYMLFileItem.DoAction(history => {
+      historyCopyFile.DoAction(history => {
         history.record("Заполнение полей транспортного контейнера");
 
         var newItem = new OutcomingMessage {

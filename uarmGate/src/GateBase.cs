@@ -80,12 +80,12 @@ namespace uarm.Gate
         public string KACertificateInfo { get; set; }
 
         /// <summary>
-        /// Поток выводимых данных
+        /// Поток вводимых данных
         /// </summary>
         public IInputGateChannel InputChannel { get; set; }
 
         /// <summary>
-        /// Поток вводимых данных
+        /// Поток выводимых данных
         /// </summary>
         public IOutputGateChannel OutputChannel { get; set; }
 
@@ -730,20 +730,20 @@ namespace uarm.Gate
         #endregion
 
         #region Проверка OID
-        private void CheckOids(string[] oids, CertInfo certInfo, string exceptionMessage)
+        private void CheckOids(string[] oids, CertInfo certInfo, string errorCode)
         {
             // The usage check is skipped when either list is null or empty, so an empty MustKAOIDs
             // or MustZKOIDs accepts any key usage.
             if (CheckArrayForLength(oids) && CheckArrayForLength(certInfo.KeyUsage) && !Comparator.FindAny(certInfo.KeyUsage, oids))
             {
                 LastError.set(GateError.Code.E_WRONG_OID, "???");
-                throw new ProcessingException(exceptionMessage, LastError.ErrorText);
+                throw new ProcessingException(errorCode, LastError.ErrorText);
             }
             // The regulation key usage is always checked, whatever the must-lists hold.
             if (!Array.Exists(OidConst.ReglamentOID, el => el == certInfo.ReglamentKeyUsage))
             {
                 LastError.set(GateError.Code.E_WRONG_KEY_USAGE, "???");
-                throw new ProcessingException(exceptionMessage, LastError.ErrorText);
+                throw new ProcessingException(errorCode, LastError.ErrorText);
             }
         }
         private bool CheckArrayForLength(string[] array)

@@ -146,7 +146,7 @@ namespace uarm.Oper
                     throw new IntegrityCheckerException("Не найдена точка для отправки ED997");
 
                 // Sent for successful checks too; the event code tells the receiver the outcome.
-                sendED997(gate_parameters, integrity_checking_result.EventCode);
+                sendEd997ToGate(gate_parameters, integrity_checking_result.EventCode);
             }
             catch (Exception exc)
             {
@@ -160,7 +160,7 @@ namespace uarm.Oper
         /// </summary>
         /// <param name="gate_parameters">Параметры точки</param>
         /// <param name="event_code">Код диагностики</param>
-        protected virtual void sendED997(GatePrm gate_parameters, Ed997Enveloper.EventCode event_code)
+        protected virtual void sendEd997ToGate(GatePrm gate_parameters, Ed997Enveloper.EventCode event_code)
         {
             // Конверт
             var enveloper = new Ed997Enveloper(event_code);

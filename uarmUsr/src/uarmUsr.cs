@@ -222,12 +222,12 @@ namespace uarm.Usr
         /// Загрузка записей пользователей с контрольными суммами из XML файла хранилища
         /// </summary>
         /// <param name="filename">Имя XML файла</param>
-        private static List<UserInfo> LoadXml1(string filename)
+        private static List<UserInfo> LoadStoredRecords(string filename)
         {
             List<UserInfo> _users = new List<UserInfo>();
 
                 // Any read or parse error is logged and yields an empty list, which
-                // checkUserIntergrity1 treats as an integrity failure.
+                // checkUserFileIntegrity treats as an integrity failure.
                 try
                 {
                     using (FileStream fin = System.IO.File.OpenRead(filename))
@@ -300,7 +300,7 @@ namespace uarm.Usr
         
         /// <summary>
         /// Returns 1 when inserted and 2 when the name already exists. No integrity check or
-        /// empty-name check is done, unlike AddUser1.
+        /// empty-name check is done, unlike AddUserChecked.
         /// </summary>
         public static int AddUser(UserInfo ui)
         {
@@ -329,9 +329,9 @@ namespace uarm.Usr
         /// Returns 0 on a broken register, 3 on a blank name, 1 when inserted and 2 on a duplicate.
         /// The name check throws if UserName is null.
         /// </summary>
-        public static int AddUser1(UserInfo ui)
+        public static int AddUserChecked(UserInfo ui)
         {
-            if (!checkUserIntergrity1())
+            if (!checkUserFileIntegrity())
             {
   
                 ObvezaLog.Print(LogMsgTypes.LOGMSG_ERROR, "Добавление УЗП", "Нарушение целостности списка зарегистрированных пользователей");
@@ -363,11 +363,11 @@ namespace uarm.Usr
                 return 2;
         }
         /// <summary>
-        /// With check, AddUser1 (integrity and blank-name checks, its result codes); else AddUser.
+        /// With check, AddUserChecked (integrity and blank-name checks, its result codes); else AddUser.
         /// </summary>
         public static int AddUser(UserInfo ui, bool check)
         {
-            return check ? AddUser1(ui) : AddUser(ui);
+            return check ? AddUserChecked(ui) : AddUser(ui);
         }
         /// <summary>
         /// Returns true even when no such user exists. Returns false only when the integrity check
@@ -375,7 +375,7 @@ namespace uarm.Usr
         /// </summary>
         public static bool DelUser(string strUserName)
         {
-            if (!checkUserIntergrity1())
+            if (!checkUserFileIntegrity())
             {
              
                 ObvezaLog.Print(LogMsgTypes.LOGMSG_ERROR, "Удаление УЗП", "Нарушение целостности списка зарегистрированных пользователей");
@@ -389,7 +389,7 @@ namespace uarm.Usr
         }
         public static bool UpdUser(UserInfo ui)
         {
-            if (!checkUserIntergrity1())
+            if (!checkUserFileIntegrity())
             {
               
                 ObvezaLog.Print(LogMsgTypes.LOGMSG_ERROR, "Изменение УЗП", "Нарушение целостности списка зарегистрированных пользователей");
@@ -553,7 +553,7 @@ namespace uarm.Usr
             }
              return lp;
         }
-        public static  bool checkUserIntergrity1()
+        public static  bool checkUserFileIntegrity()
         //Правильность целостности УЗП из файла
         {
             bool ret = true;
@@ -561,7 +561,7 @@ namespace uarm.Usr
             // <UsrStg>/usr/usr.rec.
             string filename = Path.Combine( UarmCfg.Directories.Common.UsrStg, "usr", "usr.rec");
        
-            List<UserInfo> _users = LoadXml1(filename);
+            List<UserInfo> _users = LoadStoredRecords(filename);
             // An empty or unreadable file counts as an integrity failure.
             if (_users.Count == 0)
                 return false;

@@ -275,7 +275,7 @@ namespace uarm.Gate.SAX
                     history.record("Получение данных сообщения");
                     // When the item data cannot be obtained the item is skipped yet still counts
                     // as processed, so the loop keeps running.
-                    if (!processingFileinfo.GetItemData(message, out bool stop))
+                    if (!processingFileinfo.GetItemData(message, out _))
                         return;
 
                     history.record($"Попытка открыть файл сообщения ({processingFileinfo.FullFilename})");

@@ -13,12 +13,12 @@ namespace uarm.Admin
 	/// <summary>
 	/// Страница настроек почтовой рассылки
 	/// </summary>
-	public class NotifyCfgPage1 : ConfigPage
+	public class NotifyCfgPage : ConfigPage
 	{
 		private bool loadPage;
 		private System.ComponentModel.Container components = null;
 
-		public NotifyCfgPage1()
+		public NotifyCfgPage()
 		{
 			//
 			// Required for Windows Form Designer support
@@ -280,7 +280,7 @@ namespace uarm.Admin
 			cbError.Text = "На адреса:";
 			cbError.CheckedChanged += new EventHandler(cb_CheckedChanged);
 			// 
-			// NotifyCfgPage1
+			// NotifyCfgPage
 			// 
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
 			this.CausesValidation = false;
@@ -289,7 +289,7 @@ namespace uarm.Admin
 			this.Controls.Add(gbError);
 			this.Font = new System.Drawing.Font("Microsoft Sans Serif", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
 			this.MinimumSize = new System.Drawing.Size(500, 340);
-			this.Name = "NotifyCfgPage1";
+			this.Name = "NotifyCfgPage";
 			this.Size = new System.Drawing.Size(500, 340);
 			this.Tag = "";
 			gbSVKLost.ResumeLayout(false);

@@ -19,7 +19,7 @@ namespace uarm.Admin
     /// <summary>
     /// страница списка протоколов
     /// </summary>
-    public class LogCfgPage1 : ConfigPage
+    public class LogCfgPage : ConfigPage
     {
         private System.ComponentModel.IContainer components;
         private ImageList imageListLog;
@@ -53,7 +53,7 @@ namespace uarm.Admin
         private System.Windows.Forms.ToolStripMenuItem tsmiTrace;
         private TreeNode nodeCurrent;
         private Font fontBold;
-        private int percent;
+        private int checkedFiles;
         private ListViewItem itemFind;
         private string strLogReportFileName;
 
@@ -72,7 +72,7 @@ namespace uarm.Admin
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(LogCfgPage1));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(LogCfgPage));
             this.imageListLog = new System.Windows.Forms.ImageList(this.components);
             this.imageListFilter = new System.Windows.Forms.ImageList(this.components);
             this.panel2 = new System.Windows.Forms.Panel();
@@ -500,11 +500,11 @@ namespace uarm.Admin
             this.toolTip.InitialDelay = 500;
             this.toolTip.ReshowDelay = 100;
             // 
-            // LogCfgPage1
+            // LogCfgPage
             // 
             this.Controls.Add(this.panelLog);
             this.Controls.Add(this.panel2);
-            this.Name = "LogCfgPage1";
+            this.Name = "LogCfgPage";
             this.Size = new System.Drawing.Size(816, 602);
             this.panel2.ResumeLayout(false);
             this.panel2.PerformLayout();
@@ -526,7 +526,7 @@ namespace uarm.Admin
         }
 
 
-        public LogCfgPage1()
+        public LogCfgPage()
         {
             InitializeComponent();
             AdaptFontSize();
@@ -799,7 +799,7 @@ namespace uarm.Admin
         {
             BackgroundWorker worker = sender as BackgroundWorker;
             IntegrityCheckingResult result = new IntegrityCheckingResult();
-            percent = 0;
+            checkedFiles = 0;
             foreach (TreeNode nodeDate in treeViewProtocols.Nodes)
             {
                 // Date nodes without a machine map are the ones whose hash listed no files; their
@@ -868,8 +868,8 @@ namespace uarm.Admin
                 // Progress is a count of checked files, not a percentage; Maximum was set to the
                 // total file count in addFilesToNode, so the bar fills in file units. With 40
                 // files, Value reaches 40 and the bar hides on the last step.
-                percent++;
-                worker.ReportProgress(percent);
+                checkedFiles++;
+                worker.ReportProgress(checkedFiles);
             }
             return false;
         }
@@ -948,13 +948,13 @@ namespace uarm.Admin
 
         private string reportResult(IntegrityCheckingResult result, ref Color color)
         {
-            bool bResult = result.Fault != 0 || result.Loss != 0;
-            if (bResult)
+            bool hasErrors = result.Fault != 0 || result.Loss != 0;
+            if (hasErrors)
                 color = Color.Red;
             string strText = string.Format("Проверка целостности ПВО завершена {0}.\n Всего файлов: {1}\n Нарушено файлов: {2}\n Отсутствует файлов: {3}",
-                !bResult ? "успешно" : "с ошибками", result.All, result.Fault, result.Loss);
+                !hasErrors ? "успешно" : "с ошибками", result.All, result.Fault, result.Loss);
             statusLog.ToolTipText = strText;
-            ObvezaLog.Print(bResult ? LogMsgTypes.fault : LogMsgTypes.info, "Проверка ПВО", strText);
+            ObvezaLog.Print(hasErrors ? LogMsgTypes.fault : LogMsgTypes.info, "Проверка ПВО", strText);
 
             return strText;
         }
