@@ -8,10 +8,7 @@ namespace obveza.Sign
     /// <summary>Класс работы с удаленным сервером подписания</summary>
     public class CryptoServerProxy : ASignProxy, IHashProxy
     {
-        /// <summary>
-        /// Fixed at 32 bytes, the same value as HashProxy.HASHLEN.
-        /// </summary>
-        public override int HashLength { get { return 32; } }
+        public override int HashLength { get { return HashProxy.HASHLEN; } }
 
         /// <summary>
         /// Starts as an unconnected client, so the first open() replaces it with a connected one.

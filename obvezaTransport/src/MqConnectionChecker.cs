@@ -97,7 +97,7 @@ namespace obveza.Transport
 			_connectionParameters.Host = parts[0];
 			if (parts.Length < 2 || !ushort.TryParse(parts[1], out var port))
 			{
-				_connectionParameters.Port = 1414;
+				_connectionParameters.Port = MqParameters.DefaultPortNumber;
 				return;
 			}
 

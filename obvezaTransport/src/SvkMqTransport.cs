@@ -110,7 +110,7 @@ namespace obveza.Transport
 			// Port 1415.
 			var parts = new_host.Split(':');
 			ConnectionParameters.Host = parts[0];
-			ConnectionParameters.Port = 1414;
+			ConnectionParameters.Port = MqParameters.DefaultPortNumber;
 			if (parts.Length > 1 && int.TryParse(parts[1], out int new_port))
 			{
 				ConnectionParameters.Port = new_port;

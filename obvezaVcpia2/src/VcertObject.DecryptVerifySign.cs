@@ -259,7 +259,7 @@ namespace obveza.Vcpia2
                 uint retCode = VcertInterop.VCERT_FindCert(_contextHandle, ref find_param, out find_result);
                 // This code is treated as a normal outcome and not raised as an error. The
                 // collection is then built from whatever find_result holds, and num may be zero.
-                if (retCode != 0 && retCode != 0xE0700046)
+                if (retCode != 0 && retCode != VcertInterop.VCERT_E_CERT_NOT_FOUND)
                     throw new VcertException(retCode);
 
                 // The collection is built before the finally block frees find_result, so it must
@@ -318,7 +318,7 @@ namespace obveza.Vcpia2
             SignOut = null;
             // The starting value matches the one non-fatal code. If the native call is never
             // reached, retCode is not zero and the method would report false.
-            uint retCode = 0xE0700019;
+            uint retCode = CertVerifyFaultError;
             try
             {
                 // When the signature is not detached, Data may be null or empty. The native call
@@ -341,7 +341,7 @@ namespace obveza.Vcpia2
                 // This code from the native call does not throw. Verification results are still
                 // collected and the method returns false, so a signature that fails verification
                 // is reported to the caller rather than raised.
-                if (retCode != 0 && retCode != 0xE0700019)
+                if (retCode != 0 && retCode != CertVerifyFaultError)
                     throw new VcertException(retCode);
 
                 // An output signature is copied only when the native side produced one. Otherwise
@@ -414,13 +414,13 @@ namespace obveza.Vcpia2
 
             VcertInterop.verify_result_t verifyResult = new VcertInterop.verify_result_t();
             verifyResult.signNum = 0;
-            uint retCode = 0xE0700019;
+            uint retCode = CertVerifyFaultError;
             try
             {
                 // File names are passed straight to the library, which reads and writes the files
                 // itself. Nothing is buffered in managed memory here.
                 retCode = VcertInterop.VCERT_VerifyAndSignFile(_contextHandle, ref verifyParam, ref signParam, Data, SignIn, SignOut, ref verifyResult);
-                if (retCode != 0 && retCode != 0xE0700019)
+                if (retCode != 0 && retCode != CertVerifyFaultError)
                     throw new VcertException(retCode);
 
                 VerifyResult = new VerifyResultCollection(ref verifyResult);
@@ -579,7 +579,7 @@ namespace obveza.Vcpia2
             int sizeDecRes = Marshal.SizeOf(decRes);
             IntPtr ptrDecRes = Marshal.AllocHGlobal(sizeDecRes);
             Marshal.StructureToPtr(decRes, ptrDecRes, false);
-            uint retCode = 0xE0700019;
+            uint retCode = CertVerifyFaultError;
             try
             {
                 crypt.len = Crypt.Length;
@@ -588,7 +588,7 @@ namespace obveza.Vcpia2
                 retCode = VcertInterop.VCERT_DecryptAndVerifyMem(_contextHandle, ref decParam, ref verParam, ref crypt, ref data, ptrDecRes, ref verResult);
                 // This code from the native call does not throw. The decrypted data and
                 // verification results are still returned, and the method reports false.
-                if (retCode != 0 && retCode != 0xE0700019)
+                if (retCode != 0 && retCode != CertVerifyFaultError)
                     throw new VcertException(retCode);
 
                 // Data stays null when the library returns no content.
@@ -654,13 +654,13 @@ namespace obveza.Vcpia2
             int sizeDecRes = Marshal.SizeOf(decRes);
             IntPtr ptrDecRes = Marshal.AllocHGlobal(sizeDecRes);
             Marshal.StructureToPtr(decRes, ptrDecRes, false);
-            uint retCode = 0xE0700019;
+            uint retCode = CertVerifyFaultError;
             try
             {
                 // The output file is written by the library. Only the verification results come
                 // back to managed code.
                 retCode = VcertInterop.VCERT_DecryptAndVerifyFile(_contextHandle, ref decParam, ref verParam, Crypt, Data, ptrDecRes, ref verResult);
-                if (retCode != 0 && retCode != 0xE0700019)
+                if (retCode != 0 && retCode != CertVerifyFaultError)
                     throw new VcertException(retCode);
 
                 VerifyResult = new VerifyResultCollection(ref verResult);

@@ -160,49 +160,49 @@ namespace obveza.Vcpia2
 			// The other bits keep their VerifyFlags values.
 			if (_detached)
 			{
-				param.flag |= 2u;
+				param.flag |= VcertInterop.FLAG_DETACHED;
 			}
 			if (_deleteSign)
 			{
-				param.flag |= 4u;
+				param.flag |= VcertInterop.FLAG_VERIFY_DELSIGN;
 			}
 			if((_flags & VerifyFlags.VerifyKeyUsage) != 0)
 			{
-				param.flag |= 8u;
+				param.flag |= VcertInterop.FLAG_VERIFY_KEYUSAGE;
 			}
             // Policy and EKU checks are requested only when the flag is set and at least one entry
             // was added. With an empty set the flag is dropped.
             if ((_flags & VerifyFlags.VerifyPolicy) != 0 && _policies.Count > 0)
             {
-                param.flag |= 16u;
+                param.flag |= VcertInterop.FLAG_VERIFY_POLICY;
             }
             if ((_flags & VerifyFlags.VerifyExtendedKeyUsage) != 0 && _ekus.Count > 0)
             {
-                param.flag |= 32u;
+                param.flag |= VcertInterop.FLAG_VERIFY_EXTKEYUSAGE;
             }
             if ((_flags & VerifyFlags.VerifyMinimumSigns) != 0)
             {
-                param.flag |= 128u;
+                param.flag |= VcertInterop.FLAG_VERIFY_MINSIGNS;
             }
             if ((_flags & VerifyFlags.NoCrlCheck) != 0)
             {
-                param.flag |= 512u;
+                param.flag |= VcertInterop.FLAG_VERIFY_NOCRLCHECK;
             }
             if ((_flags & VerifyFlags.NoTimeCheck) != 0)
             {
-                param.flag |= 1024u;
+                param.flag |= VcertInterop.FLAG_VERIFY_NOTIMECHECK;
             }
             if ((_flags & VerifyFlags.NoCacheCertificate) != 0)
             {
-                param.flag |= 2048u;
+                param.flag |= VcertInterop.FLAG_VERIFY_NOCACHECERT;
             }
             if ((_flags & VerifyFlags.NoAttachedCertificate) != 0)
             {
-                param.flag |= 4096u;
+                param.flag |= VcertInterop.FLAG_VERIFY_NOATTACHEDCERT;
             }
             if ((_flags & VerifyFlags.UseRevocationTime) != 0)
             {
-                param.flag |= 8192u;
+                param.flag |= VcertInterop.FLAG_VERIFY_USEREVTIME;
             }
 
 			param.keyUsage = _keyUsage._Get();
@@ -215,8 +215,7 @@ namespace obveza.Vcpia2
             param.extensions = IntPtr.Zero;
 			param.nSignToDelete = _signToDelete;
 			param.minsigns = _minSigns;
-            // 524287 is 0x7FFFF, so all of the low 19 bits are set.
-            param.info = 524287u;   // all information are needed
+            param.info = (uint)VcertInterop.FIELD_ALL;   // all information are needed
             param.mycert = IntPtr.Zero;
 			return true;
         }

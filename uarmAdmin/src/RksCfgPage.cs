@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Collections.Generic;
 using obveza.Ufebs;
+using obveza.Ufebs.Enums;
 using obveza.Tools;
 using uarm.Common.UI;
 using uarm.Admin.Properties;
@@ -179,7 +180,7 @@ namespace uarm.Admin
 			lv1.Items.Add(i);
 			// Only type 1000 is a package; its child elements whose local name starts with "ED"
 			// become extra rows after the bold file row.
-			if ((int)di.docType == 1000) { // валютная операция
+			if (di.docType == DocTypes.Packet) { // валютная операция
 				foreach (XmlNode nd in UnlDoc.DocumentElement.ChildNodes) {
 					if (nd.LocalName.IndexOf("ED")==0) {
 						di = UnlDoc.GetItemInfo(nd);

@@ -413,7 +413,7 @@ namespace uarm.Admin
             {
                 // Used when no OID is saved. If this value is not in OidConst.ReglamentOID, the combo
                 // keeps no selection and its Text is empty.
-                cbBaseOID.SelectedItem = "1.3.6.1.4.1.3670.4.20.6";
+                cbBaseOID.SelectedItem = OidConst.REGLAMENT_OID_1;
             }
 
             return true;

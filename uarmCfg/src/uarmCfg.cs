@@ -716,7 +716,7 @@ namespace uarm.Cfg
 			gp_def.signatura.ZKCheckOIDs = strSignaturaPath + ".7";//OID открытого ключа проверки подписи
 			gp_def.signatura.KACheckOIDs = strSignaturaPath + ".8";
 			gp_def.signatura.CryptOID = strSignaturaPath + ".8";//OID открытого ключа обмена
-			gp_def.signatura.ReglamentOID = "1.3.6.1.4.1.3670.4.20.6";//OID Регламента информационного обмена
+			gp_def.signatura.ReglamentOID = OidConst.REGLAMENT_OID_1;//OID Регламента информационного обмена
 			gp_def.signatura.ZKMethodSign = ZKMethod.Every;
 			gp_def.signatura.ZKMethodCheck = ZKMethod.Whole;
 

@@ -38,7 +38,7 @@ namespace uarm.Common.Tools
         /// <summary>
         /// Only the last 50 steps and nested levels are kept. Older ones are overwritten.
         /// </summary>
-        internal RoundedList<AHistoryItem> Steps = new RoundedList<AHistoryItem>(50);
+        internal RoundedList<AHistoryItem> Steps = new RoundedList<AHistoryItem>(FlightRecorder.HISTORY_LEVEL_SIZE);
         public HistoryLevel(string level_title, IHistoryThreadInfo historyThreadInfo)
         {
             this.HistoryThreadInfo = historyThreadInfo;

@@ -57,7 +57,7 @@ namespace uarm.Gate {
                 {
                     // Non-ProcessingException levels use code "0000" and an empty extra line, so
                     // every block keeps the same layout.
-                    str.AppendLine("0000");
+                    str.AppendLine(ProcessingExceptionCodes.COMMON_ERROR);
                     str.AppendLine("");
                 }
 

@@ -402,7 +402,7 @@ namespace uarm.Gate
                             // An empty KA stops processing with code 0101 before anything is
                             // written to the .ka file.
                             if (sig_envelope.KA.Length == 0)
-                                throw new ProcessingException("0101", "Не найдено значение КА");
+                                throw new ProcessingException(ProcessingExceptionCodes.INVALID_KA_FORMAT, "Не найдено значение КА");
                             history.record("Запись КА в файл " + tmp_signature_filename);
                             File.WriteAllBytes(tmp_signature_filename, sig_envelope.KA);
                         }
@@ -451,12 +451,12 @@ namespace uarm.Gate
                 KACertificateInfo = inf.Subject;
 
                 printLog(ObvezaLog.MSG_INFO, "{0}: КА проверен. Владелец <{1}>", strInFName, inf.Subject);
-                CheckOids(MustKAOIDs, inf, "0109");
+                CheckOids(MustKAOIDs, inf, ProcessingExceptionCodes.MISSING_OID_KA);
                 printLog(ObvezaLog.MSG_DEBUG, "{0}: Проверка КА: OID проверен на соответствие регламенту: {1}", strInFName, inf.ReglamentKeyUsage);
             }
             catch (System.Exception ex)
             {                
-                throw new ProcessingException("0102", "Проверка КА: " + ex.Message);
+                throw new ProcessingException(ProcessingExceptionCodes.VALIDATION_KA_ERROR, "Проверка КА: " + ex.Message);
             }
         }
         #endregion
@@ -514,7 +514,7 @@ namespace uarm.Gate
                     // Only the first attachment is checked; an ED without one fails with 0201,
                     // which the catch below rewraps as 0202.
                     if (attachments.Count == 0)
-                        throw new ProcessingException("0201", "ЗК отсутствует в ЭС");
+                        throw new ProcessingException(ProcessingExceptionCodes.INVALID_ZK_FORMAT, "ЗК отсутствует в ЭС");
 
                     CertInfo inf = default(CertInfo);
                     obveza.Sign.ObvezaSign.Sign.Check(bodyStream.ToArray(), attachments[0], out inf);
@@ -525,7 +525,7 @@ namespace uarm.Gate
             {
                 // The whole exception text, stack trace included, goes into the message, unlike
                 // checkKA, which keeps only ex.Message.
-                throw new ProcessingException("0202", "Проверка ЗК: " + ex);
+                throw new ProcessingException(ProcessingExceptionCodes.VALIDATION_ZK_ERROR, "Проверка ЗК: " + ex);
             }
         }
         /// <summary>
@@ -567,7 +567,7 @@ namespace uarm.Gate
         private void throwIncorrectZKMethod(ZKMethod pZKMethod, ZKMethod zkMethod)
         {
             throw new ProcessingException(
-                "0202",
+                ProcessingExceptionCodes.VALIDATION_ZK_ERROR,
                 "Несоответствие варианта защиты: требуется " + GetZKMethod(pZKMethod) +
                 ", получили " + GetZKMethod(zkMethod));
         }
@@ -591,11 +591,11 @@ namespace uarm.Gate
                         history.record("Формирование трансформы, сохранение в файл " + trnFileName);
                         List<byte[]> zk_attachments = Transformator.SAX1.transform(filename, trnFileName);
                         if (zk_attachments.Count == 0)
-                            throw new ProcessingException("0201", "Не найдено значение ЗК");
+                            throw new ProcessingException(ProcessingExceptionCodes.INVALID_ZK_FORMAT, "Не найдено значение ЗК");
                         // When the whole file is signed exactly one ZK is expected; zero or
                         // several give code 0201.
                         if (zk_attachments.Count > 1)
-                            throw new ProcessingException("0201", "Более одного значения ЗК");
+                            throw new ProcessingException(ProcessingExceptionCodes.INVALID_ZK_FORMAT, "Более одного значения ЗК");
                         byte[] zk_attachment = zk_attachments[0];
                         history.record("Сохранение ЗК в файл " + zkFileName);
                         File.WriteAllBytes(zkFileName, zk_attachment);
@@ -666,7 +666,7 @@ namespace uarm.Gate
                     {
                         history.record(string.Format("Извлечение информации о документе пакета № {0} для формирования сообщения об отсутствии ЗК", edNo));
                         LastError.set(GetZkPacketErrorText(xe));
-                        throw new ProcessingException("0201", LastError.ErrorText);
+                        throw new ProcessingException(ProcessingExceptionCodes.INVALID_ZK_FORMAT, LastError.ErrorText);
                     }
                 }
 
@@ -705,10 +705,10 @@ namespace uarm.Gate
             if (inf.Subject == KACertificateInfo)
             {
                 LastError.set(GateError.Code.E_WRONG_OID, "???");
-                throw new ProcessingException("0305", "КА и ЗК сформированы на одном ключе");
+                throw new ProcessingException(ProcessingExceptionCodes.SENDER_RECEIVER_OIDS_MATCH, "КА и ЗК сформированы на одном ключе");
             }
 
-            CheckOids(MustZKOIDs, inf, "0209");
+            CheckOids(MustZKOIDs, inf, ProcessingExceptionCodes.MISSING_OID_ZK);
             printLog(ObvezaLog.MSG_DEBUG, "{0}: Проверка ЗК: OID проверен на соответствие регламенту: {1}", Path.GetFileName(inputFilename), inf.ReglamentKeyUsage);
         }
         

@@ -56,12 +56,12 @@ namespace uarm.Gate
                     // Only service envelopes are accepted here; any other document type ends
                     // processing with code 0010.
                     if (!DocType.IsSOAP(di.docType))
-                        throw new ProcessingException("0010", "Файл недопустимого типа. Ожидается сообщение в служебном конверте");
+                        throw new ProcessingException(ProcessingExceptionCodes.UKNOWN_FORMAT, "Файл недопустимого типа. Ожидается сообщение в служебном конверте");
 
                     // Проверка кодировки
                     if (di.encoding.CodePage != 1251 &&
                         di.encoding.CodePage != System.Text.Encoding.UTF8.CodePage)
-                        throw new ProcessingException("1200", String.Format("Недопустимая кодировка сообщения в файле {0}. Должно быть 'Windows-1251' или 'UTF-8'", filename));
+                        throw new ProcessingException(ProcessingExceptionCodes.VALIDATION_ERROR, String.Format("Недопустимая кодировка сообщения в файле {0}. Должно быть 'Windows-1251' или 'UTF-8'", filename));
 
                     // Устанавливаем имя файла (адрес каталога, имя и расширение) для записи разобранного
                     // конверта КА для архива и подпапок в соответствии с настройками.
@@ -114,7 +114,7 @@ namespace uarm.Gate
                         // Everything after this point needs the KA value; without it the message
                         // is rejected with code 0101.
                         if (e.SigEnvelopeBody.KA == null)
-                            throw new ProcessingException("0101", "В сообщении отсутствует значение кода аутентификации (КА)");
+                            throw new ProcessingException(ProcessingExceptionCodes.INVALID_KA_FORMAT, "В сообщении отсутствует значение кода аутентификации (КА)");
 
                         // Replaces rcv-object.txt in place with the decrypted and unpacked
                         // document, so the steps below see the plain document under the same name.
@@ -287,7 +287,7 @@ namespace uarm.Gate
                                 {
                                     // Signature library failures are rewrapped with code 0000 so
                                     // the caller handles them like other processing errors.
-                                    throw new ProcessingException("0000", ex);
+                                    throw new ProcessingException(ProcessingExceptionCodes.COMMON_ERROR, ex);
                                 }
                             }
                             else

@@ -61,7 +61,7 @@ namespace uarm.Gate
 
                     history.record("Проверка содержимого файла");
                     if ((int)di.docType != (int)obveza.Ufebs.Enums.DocTypes.SigEnvelope)
-                        throw new ProcessingException("0010",
+                        throw new ProcessingException(ProcessingExceptionCodes.UKNOWN_FORMAT,
                                                            String.Format("Неверный тип сообщения в файле {0}. Должен быть 'Конверт КА'",
                                                                          Filename));
                     if (di.encoding == null ||
@@ -69,7 +69,7 @@ namespace uarm.Gate
                          di.encoding.CodePage != System.Text.Encoding.UTF8.CodePage
                         )
                         )
-                        throw new ProcessingException("1200",
+                        throw new ProcessingException(ProcessingExceptionCodes.VALIDATION_ERROR,
                                     String.Format("Недопустимая кодировка сообщения в файле {0}. Должно быть 'Windows-1251' или 'UTF-8'",
                                                                          Filename));
 

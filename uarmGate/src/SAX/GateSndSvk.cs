@@ -380,7 +380,7 @@ namespace uarm.Gate.SAX
 
                     // проверяем тип файла
                     if (!DocType.IsSOAP(docInfo.docType))
-                        throw new ProcessingException("0010", "Файл недопустимого типа. Ожидается сообщение в служебном конверте");
+                        throw new ProcessingException(ProcessingExceptionCodes.UKNOWN_FORMAT, "Файл недопустимого типа. Ожидается сообщение в служебном конверте");
 
                     SoapEnvelope env = new SoapEnvelope();
                     // The envelope is read from the same stream after the type check, so that
