@@ -553,7 +553,7 @@ namespace obveza.Logs
             {
                 c = sr.Read();
             }
-            while (c != (char)ch && c != -1);
+            while (c != ch && c != -1);
         }
 
         /// <summary>

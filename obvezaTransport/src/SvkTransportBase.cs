@@ -281,10 +281,10 @@ namespace obveza.Transport
                 // When the value is empty, falls back to the key "svk-_httpAdrTo" in the same
                 // section.
                 if (fi.Name == "httpServerTo" && string.IsNullOrEmpty(httpServerTo))
-                    httpServerTo = ((obveza.Tools.DataObject)cfg_data).Get(section_name, getSubSectionPrefix() + "_httpAdrTo");
+                    httpServerTo = cfg_data.Get(section_name, getSubSectionPrefix() + "_httpAdrTo");
                 // Same fallback, using the key "svk-_httpAdrFrom".
                 if (fi.Name == "httpServerFrom" && string.IsNullOrEmpty(httpServerFrom))
-                    httpServerFrom = ((obveza.Tools.DataObject)cfg_data).Get(section_name, getSubSectionPrefix() + "_httpAdrFrom");
+                    httpServerFrom = cfg_data.Get(section_name, getSubSectionPrefix() + "_httpAdrFrom");
             }
         }
 

@@ -760,7 +760,7 @@ namespace obveza.Vcpia2
             {
                 for (int i = i_hash; i < 32; i++)
                 {
-                    mm_hash[i] = (int)0x00;
+                    mm_hash[i] = 0;
                 }
                 for (int i = 0; i < 8; i++)
                 {

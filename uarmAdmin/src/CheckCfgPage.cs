@@ -65,10 +65,10 @@ namespace uarm.Admin
 			// List rows are indexed by position in BranchInfoList, which holds only while
 			// CreateLVI skips no entry; a branch with an empty Uis shifts later rows and points at
 			// the wrong branch.
-			UarmCfg.BranchInfo bi = (UarmCfg.BranchInfo) ((UarmCfg.InputCheck)gatePrm.inputCheck).BranchInfoList[lvUIS.SelectedIndices[0]];
+			UarmCfg.BranchInfo bi = (UarmCfg.BranchInfo) gatePrm.inputCheck.BranchInfoList[lvUIS.SelectedIndices[0]];
 			if(MessageBox.Show("Удалить информацию для УИС=" + bi.Uis + "?","Подтверждение",MessageBoxButtons.YesNo,MessageBoxIcon.Question) == DialogResult.No)
 				return;
-			((UarmCfg.InputCheck)gatePrm.inputCheck).delBranch(bi);
+			gatePrm.inputCheck.delBranch(bi);
 			LoadBranchesList();
 		}
 
@@ -77,7 +77,7 @@ namespace uarm.Admin
 			if(lvUIS.SelectedItems.Count == 0) return;
 			// The dialog edits the BranchInfo object held in the list, so only a refresh is needed
 			// after OK.
-			BranchInfoDialog bid = new BranchInfoDialog((UarmCfg.BranchInfo) ((UarmCfg.InputCheck)gatePrm.inputCheck).BranchInfoList[lvUIS.SelectedIndices[0]]);
+			BranchInfoDialog bid = new BranchInfoDialog((UarmCfg.BranchInfo) gatePrm.inputCheck.BranchInfoList[lvUIS.SelectedIndices[0]]);
 			if(bid.ShowDialog() == DialogResult.OK)
 			{
 				LoadBranchesList();
@@ -100,7 +100,7 @@ namespace uarm.Admin
 		private void LoadBranchesList()
 		{
 			lvUIS.Items.Clear();
-			foreach(UarmCfg.BranchInfo bi in ((UarmCfg.InputCheck)gatePrm.inputCheck).BranchInfoList)
+			foreach(UarmCfg.BranchInfo bi in gatePrm.inputCheck.BranchInfoList)
 			{
 				ListViewItem lvi = CreateLVI(bi);
 				if(lvi != null)
@@ -170,17 +170,17 @@ namespace uarm.Admin
 				tbFullName.Text = gatePrm.description;
 				cbActive.Checked = gatePrm.active;
 
-				cbValidate1.Checked = ((UarmCfg.InputCheck)gatePrm.inputCheck).validateCli;
-				cbCheckSign1.Checked = ((UarmCfg.InputCheck)gatePrm.inputCheck).checkSignCli;
-				cbCheckMode1.Checked = ((UarmCfg.InputCheck)gatePrm.inputCheck).checkModeCli;
-				cbMonitor1.Checked = ((UarmCfg.InputCheck)gatePrm.inputCheck).monitorFromCli;
+				cbValidate1.Checked = gatePrm.inputCheck.validateCli;
+				cbCheckSign1.Checked = gatePrm.inputCheck.checkSignCli;
+				cbCheckMode1.Checked = gatePrm.inputCheck.checkModeCli;
+				cbMonitor1.Checked = gatePrm.inputCheck.monitorFromCli;
 
-				cbValidate2.Checked = ((UarmCfg.InputCheck)gatePrm.inputCheck).validateCOI;
-				cbCheckSign2.Checked = ((UarmCfg.InputCheck)gatePrm.inputCheck).checkSignCOI;
-				cbCheckMode2.Checked = ((UarmCfg.InputCheck)gatePrm.inputCheck).checkModeCOI;
-				cbMonitor2.Checked = ((UarmCfg.InputCheck)gatePrm.inputCheck).monitorFromCOI;
+				cbValidate2.Checked = gatePrm.inputCheck.validateCOI;
+				cbCheckSign2.Checked = gatePrm.inputCheck.checkSignCOI;
+				cbCheckMode2.Checked = gatePrm.inputCheck.checkModeCOI;
+				cbMonitor2.Checked = gatePrm.inputCheck.monitorFromCOI;
 
-				cbTransmitKvit.Checked = ((UarmCfg.InputCheck)gatePrm.inputCheck).transmitKvit;
+				cbTransmitKvit.Checked = gatePrm.inputCheck.transmitKvit;
 
 				// Setting Checked in code only raises CheckedChanged when the value differs from
 				// the current one, so the handler is called directly to sync the
@@ -208,17 +208,17 @@ namespace uarm.Admin
 			gatePrm.description = tbFullName.Text;
 			gatePrm.active = cbActive.Checked;
 
-			((UarmCfg.InputCheck)gatePrm.inputCheck).validateCli = cbValidate1.Checked;
-			((UarmCfg.InputCheck)gatePrm.inputCheck).checkSignCli = cbCheckSign1.Checked;
-			((UarmCfg.InputCheck)gatePrm.inputCheck).checkModeCli = cbCheckMode1.Checked;
-			((UarmCfg.InputCheck)gatePrm.inputCheck).monitorFromCli = cbMonitor1.Checked;
+			gatePrm.inputCheck.validateCli = cbValidate1.Checked;
+			gatePrm.inputCheck.checkSignCli = cbCheckSign1.Checked;
+			gatePrm.inputCheck.checkModeCli = cbCheckMode1.Checked;
+			gatePrm.inputCheck.monitorFromCli = cbMonitor1.Checked;
 
-			((UarmCfg.InputCheck)gatePrm.inputCheck).validateCOI = cbValidate2.Checked;
-			((UarmCfg.InputCheck)gatePrm.inputCheck).checkSignCOI = cbCheckSign2.Checked;
-			((UarmCfg.InputCheck)gatePrm.inputCheck).checkModeCOI = cbCheckMode2.Checked;
-			((UarmCfg.InputCheck)gatePrm.inputCheck).monitorFromCOI = cbMonitor2.Checked;
+			gatePrm.inputCheck.validateCOI = cbValidate2.Checked;
+			gatePrm.inputCheck.checkSignCOI = cbCheckSign2.Checked;
+			gatePrm.inputCheck.checkModeCOI = cbCheckMode2.Checked;
+			gatePrm.inputCheck.monitorFromCOI = cbMonitor2.Checked;
 
-			((UarmCfg.InputCheck)gatePrm.inputCheck).transmitKvit = cbTransmitKvit.Checked;
+			gatePrm.inputCheck.transmitKvit = cbTransmitKvit.Checked;
 
 			return true;
 		}
@@ -233,15 +233,15 @@ namespace uarm.Admin
 				(gatePrm.Name != tbName.Text) ||
 				(gatePrm.description != tbFullName.Text) ||
 				(gatePrm.active != cbActive.Checked) ||
-				(((UarmCfg.InputCheck)gatePrm.inputCheck).validateCli != cbValidate1.Checked) ||
-				(((UarmCfg.InputCheck)gatePrm.inputCheck).checkSignCli != cbCheckSign1.Checked) ||
-				(((UarmCfg.InputCheck)gatePrm.inputCheck).checkModeCli != cbCheckMode1.Checked) ||
-				(((UarmCfg.InputCheck)gatePrm.inputCheck).monitorFromCli != cbMonitor1.Checked) ||
-				(((UarmCfg.InputCheck)gatePrm.inputCheck).validateCOI != cbValidate2.Checked) ||
-				(((UarmCfg.InputCheck)gatePrm.inputCheck).checkSignCOI != cbCheckSign2.Checked) ||
-				(((UarmCfg.InputCheck)gatePrm.inputCheck).checkModeCOI != cbCheckMode2.Checked) ||
-				(((UarmCfg.InputCheck)gatePrm.inputCheck).monitorFromCOI != cbMonitor2.Checked) ||
-				(((UarmCfg.InputCheck)gatePrm.inputCheck).transmitKvit != cbTransmitKvit.Checked))
+				(gatePrm.inputCheck.validateCli != cbValidate1.Checked) ||
+				(gatePrm.inputCheck.checkSignCli != cbCheckSign1.Checked) ||
+				(gatePrm.inputCheck.checkModeCli != cbCheckMode1.Checked) ||
+				(gatePrm.inputCheck.monitorFromCli != cbMonitor1.Checked) ||
+				(gatePrm.inputCheck.validateCOI != cbValidate2.Checked) ||
+				(gatePrm.inputCheck.checkSignCOI != cbCheckSign2.Checked) ||
+				(gatePrm.inputCheck.checkModeCOI != cbCheckMode2.Checked) ||
+				(gatePrm.inputCheck.monitorFromCOI != cbMonitor2.Checked) ||
+				(gatePrm.inputCheck.transmitKvit != cbTransmitKvit.Checked))
 				return true;
 			return false;
 		}

@@ -1100,13 +1100,13 @@ namespace uarm.Admin
 					break;
 
 				case InterfaceType.it_mq:
-					tbToCOI.Text = ((GateParameters)gatePrm).SvkParameters.mqAdrTo();
-					tbFromCOI.Text = ((GateParameters)gatePrm).SvkParameters.mqAdrFrom();
+					tbToCOI.Text = gatePrm.SvkParameters.mqAdrTo();
+					tbFromCOI.Text = gatePrm.SvkParameters.mqAdrFrom();
 					break;
 
 				case InterfaceType.it_http:
-					tbToCOI.Text = ((GateParameters)gatePrm).SvkParameters.httpAdrTo();
-					tbFromCOI.Text = ((GateParameters)gatePrm).SvkParameters.httpAdrFrom();
+					tbToCOI.Text = gatePrm.SvkParameters.httpAdrTo();
+					tbFromCOI.Text = gatePrm.SvkParameters.httpAdrFrom();
 					break;
 			}
 
@@ -1132,7 +1132,7 @@ namespace uarm.Admin
 
 			_loadPage = true;
 
-			lName.Text = ((GateParameters)gatePrm).Name;
+			lName.Text = gatePrm.Name;
 			// Selection goes by display text, so each InterfaceType must map to a distinct string
 			// in its collection; the indexer throws KeyNotFoundException if the stored type has no
 			// entry.
@@ -1171,12 +1171,12 @@ namespace uarm.Admin
 			cbSplitRcv.Checked = gatePrm.pointInterface.RcvSplitReceiver;
 			cbSplitFrom.Checked = gatePrm.pointInterface.RcvSplitFrom;
 
-			if (!string.IsNullOrEmpty(((GateParameters)gatePrm).Name))
+			if (!string.IsNullOrEmpty(gatePrm.Name))
 			{
 				// A default processed-files folder is derived from the gateway name only when none
 				// is stored. An unnamed gateway leaves tbPerformed untouched.
 				if (string.IsNullOrEmpty(gatePrm.pointInterface.SndDir))
-					gatePrm.pointInterface.setDefaultSndDir(((GateParameters)gatePrm).Name);
+					gatePrm.pointInterface.setDefaultSndDir(gatePrm.Name);
 				
 				tbPerformed.Text = gatePrm.pointInterface.SndDir;
 			}

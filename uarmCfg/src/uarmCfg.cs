@@ -403,7 +403,7 @@ namespace uarm.Cfg
             public string getDefaultSndDir(string gp_name)
             {
                 string strExgDir = Path.Combine(Directories.Root, "Exg");
-                return @"file://" + Path.Combine(Path.Combine(strExgDir, "snd"), gp_name).ToString();
+                return @"file://" + Path.Combine(Path.Combine(strExgDir, "snd"), gp_name);
             }
             protected override string getSubSectionPrefix()
             {
@@ -699,14 +699,14 @@ namespace uarm.Cfg
 			gp_def.pointInterface.SndActive = gp_def.pointInterface.RcvActive = true;
            
 			string strExgDir = Path.Combine( Directories.Root,  "Exg" );
-			gp_def.pointInterface.CliDir = @"file://" + Path.Combine(strExgDir, "cli").ToString();
-            gp_def.pointInterface.OutDir = @"file://" + Path.Combine(strExgDir, "out").ToString();
-            gp_def.pointInterface.IncDir = @"file://" + Path.Combine(strExgDir, "inc").ToString();
-            gp_def.pointInterface.RcvDir = @"file://" + Path.Combine(strExgDir, "rcv").ToString();
-            gp_def.pointInterface.ErrDir = @"file://" + Path.Combine(strExgDir, "err").ToString();
-            gp_def.pointInterface.MsgErrDir = @"file://" + Path.Combine(strExgDir, "msg").ToString();
-            gp_def.pointInterface.InfoDir = @"file://" + Path.Combine(strExgDir, "info").ToString();
-            gp_def.pointInterface.SndDir = @"file://" + Path.Combine(Path.Combine(strExgDir,"snd"), gp_def.Name).ToString();
+			gp_def.pointInterface.CliDir = @"file://" + Path.Combine(strExgDir, "cli");
+            gp_def.pointInterface.OutDir = @"file://" + Path.Combine(strExgDir, "out");
+            gp_def.pointInterface.IncDir = @"file://" + Path.Combine(strExgDir, "inc");
+            gp_def.pointInterface.RcvDir = @"file://" + Path.Combine(strExgDir, "rcv");
+            gp_def.pointInterface.ErrDir = @"file://" + Path.Combine(strExgDir, "err");
+            gp_def.pointInterface.MsgErrDir = @"file://" + Path.Combine(strExgDir, "msg");
+            gp_def.pointInterface.InfoDir = @"file://" + Path.Combine(strExgDir, "info");
+            gp_def.pointInterface.SndDir = @"file://" + Path.Combine(Path.Combine(strExgDir,"snd"), gp_def.Name);
 
 			//ЭЦП
 			string strSignaturaPath = @"1.3.6.1.4.1.3670.5.10";

@@ -215,7 +215,7 @@ namespace uarm.Common.UI
 
 		public string Caption
 		{
-			get{return (string)base.Text;}
+			get{return base.Text;}
 			set{base.Text = value;}
 		}
 

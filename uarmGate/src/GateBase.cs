@@ -870,10 +870,9 @@ namespace uarm.Gate
                     item_for_out.Id = filename;
                     item_for_out.Filename = Path.GetFileName(filename);
                     item_for_out.Format = "ERROR";
-                    AOutcomingMessage message = item_for_out as AOutcomingMessage;
 
                     history.record("Помещение сообщения в ресурс для забракованных сообщений");
-                    ASendResult send_result = this.ReportChannel.sendError(message);
+                    ASendResult send_result = this.ReportChannel.sendError(item_for_out);
                     ReportSendResult(send_result, "ресурс забракованных", this.ReportChannel.ErrorsDestination, filename);
 
                     history.record("Удаление файла " + filename + " после обработки");

@@ -60,7 +60,7 @@ namespace uarm.Gate
                     DocInfo di = DocInquirer.GetStreamInfo(streamInput);
 
                     history.record("Проверка содержимого файла");
-                    if ((int)di.docType != (int)obveza.Ufebs.Enums.DocTypes.SigEnvelope)
+                    if (di.docType != obveza.Ufebs.Enums.DocTypes.SigEnvelope)
                         throw new ProcessingException(ProcessingExceptionCodes.UKNOWN_FORMAT,
                                                            String.Format("Неверный тип сообщения в файле {0}. Должен быть 'Конверт КА'",
                                                                          Filename));
@@ -253,7 +253,7 @@ namespace uarm.Gate
         {
             string moveFilename = base.FullFilename;
             new HL("Передача файла " + moveFilename + " в ресурс обработчика для исходящих сообщений",
-                    this as IHistoryThreadInfo).
+                    this).
             DoAction(delegate(HL history)
             {
                 // No result stream means nothing was built, so nothing is sent.

@@ -282,7 +282,7 @@ namespace uarm.Gate.SAX
                 {
                     // Dropping the data reference in every outcome releases the message body
                     // before the next cycle.
-                    item.Data = (byte[]) null;
+                    item.Data = null;
                 }
             });
 
