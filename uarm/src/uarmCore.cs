@@ -478,8 +478,6 @@ namespace uarm
         /// </summary>
         private static void Done()
         {
-            EventHandler derFunc = new EventHandler(procDoneStep);
-
             WaitBox.Show("Завершение работы АРМ", 7);
 
             uarmVal.Done();
@@ -489,7 +487,7 @@ namespace uarm
             uarmUsr.Done();
             WaitBox.Step();
             // The storage gets a callback so it can advance the wait box while it closes.
-            UarmStg.Done(derFunc);
+            UarmStg.Done(procDoneStep);
             WaitBox.Step();
 
             try

@@ -687,8 +687,8 @@ namespace uarm.Cfg
             InputCheck gp_inp;
 
             // SndDir below uses gp_def.Name, so the gate must be named before it is set.
-            GatePrm def = gp_def = new GatePrm("obveza");
-            def.description = Cfg.Properties.Resources.UarmCfg_Gate_Description;
+            gp_def = new GatePrm("obveza");
+            gp_def.description = Cfg.Properties.Resources.UarmCfg_Gate_Description;
 			//входной контроль
             gp_inp = gp_def.inputCheck;
 

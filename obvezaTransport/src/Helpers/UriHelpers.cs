@@ -18,10 +18,9 @@ namespace obveza.Transport.Helpers {
             if (!isSslEnabled)
                 return new Uri(uri);
 
-            var tmp = new Uri(uri);
             // Credentials are placed in the user-info part of the URI, so they travel inside the
             // address itself.
-            var uriB = new UriBuilder(tmp) { UserName = userName, Password = password };
+            var uriB = new UriBuilder(new Uri(uri)) { UserName = userName, Password = password };
 
             return uriB.Uri;
         }

@@ -68,10 +68,8 @@ namespace uarm.Gate.SAX
                 printLog(LogMsgTypes.msgEvent, "Валидация: {0}, проверка КА/ЗК: {1}, перезапись: {2}",
                     IsValidate, DoCheckSign, OutputChannel.Overwrite);
 
-                string[] ka_oids = null;
-
                 MustZKOIDs = null;
-                MustKAOIDs = ka_oids;
+                MustKAOIDs = null;
 
                 // Empty or missing OID settings leave the lists null; otherwise they are split on
                 // ';', e.g. "a;b" gives two entries.
