@@ -105,7 +105,6 @@ namespace uarm.Admin
                             obveza.Logs.ObvezaLog.Print(LogMsgTypes.debug, ACTION, "ЭС распаковано");
 
                             docStream = new MemoryStream(decoded);
-                            fs.Dispose();
 
                             break;
                         }
@@ -115,7 +114,6 @@ namespace uarm.Admin
                             ObvezaLog.Print(LogMsgTypes.debug, ACTION, "Выгрузка ЭС формата конверта КА");
                             Transformator.SAX1.ParseSigEnvelope(fs, ref envelope, ref ka);
                             docStream = new MemoryStream(envelope);
-                            fs.Dispose();
 
                             break;
                         }
@@ -155,10 +153,14 @@ namespace uarm.Admin
                 }
                 docinfo.docType = DocTypes.notux;
                 docinfo.result = ex.Message;
-                if (fs != docStream)
-                    fs?.Dispose();
                 xmlEd = new XmlDocument();
                 ObvezaLog.Print(LogMsgTypes.error, ACTION, ex.Message);
+            }
+            finally
+            {
+                // The file stays open only when it became docStream.
+                if (fs != docStream)
+                    fs?.Dispose();
             }
 
             return docinfo;
