@@ -194,6 +194,11 @@ namespace obveza.Logs.Threading
             return (_thread.ThreadState == ThreadState.Running);
         }
 
+        /// <summary>
+        /// The states in which Stop accepts the thread.
+        /// </summary>
+        private bool IsStoppable => _thread.ThreadState == ThreadState.Running || _thread.ThreadState == ThreadState.WaitSleepJoin;
+
         #endregion
 
         #region Implementation of IDisposable
@@ -210,7 +215,7 @@ namespace obveza.Logs.Threading
         /// <param name="disposing">true, чтобы освободить управляемые и неуправляемые ресурсы; false, чтобы освободить только неуправляемые ресурсы.</param>
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing && (_thread.ThreadState == ThreadState.Running || _thread.ThreadState == ThreadState.WaitSleepJoin))
+            if (disposing && IsStoppable)
             {
                 // Stop throws if the thread is neither Running nor WaitSleepJoin, so it is called
                 // only for a thread in one of those states.
@@ -230,7 +235,7 @@ namespace obveza.Logs.Threading
             while (_threads.Count != 0)
             {
                 var thread = _threads.First();
-                if (thread._thread.ThreadState == ThreadState.Running || thread._thread.ThreadState == ThreadState.WaitSleepJoin)
+                if (thread.IsStoppable)
                 {
                     thread.Stop();
                 }
