@@ -163,8 +163,10 @@ namespace galvafen.Tests
                 page.nudSysLogPort.Value = ((IPEndPoint)udp.Client.LocalEndPoint).Port;
                 Assert.True(page.ExitPage());
 
+                // The log thread may write the "host:" record before the syslog thread is up, so a record printed after is awaited.
+                ObvezaLog.Print(LogMsgTypes.Info, "тест", "после настройки");
                 var from = new IPEndPoint(IPAddress.Any, 0);
-                while (!Encoding.UTF8.GetString(udp.Receive(ref from)).Contains("host: 127.0.0.1")) { }
+                while (!Encoding.UTF8.GetString(udp.Receive(ref from)).Contains("после настройки")) { }
             }
             ObvezaLog.Done();
             Restart();
