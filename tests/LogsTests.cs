@@ -74,7 +74,7 @@ namespace galvafen.Tests
             var recs = LogWriter.ReadLog(f.LogFile).Where(r => r.Prog == "тест").ToList();
             Assert.Equal(new[] { LogMsgTypes.Info, LogMsgTypes.Warning, LogMsgTypes.Error, LogMsgTypes.Trace }, recs.Select(r => r.Type).ToArray());
             Assert.Equal(new[] { "первая запись", "предупреждение 2", "ошибка в a.xml", "трассировка" }, recs.Select(r => r.Text));
-            LogWriter.Check(f.LogFile);
+            Assert.True(LogWriter.Check(f.LogFile));
 
             byte[] bytes = File.ReadAllBytes(f.LogFile);
             int at = Encoding.GetEncoding(1251).GetString(bytes).IndexOf("первая");

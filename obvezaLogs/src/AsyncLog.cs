@@ -260,6 +260,7 @@ namespace obveza.Logs
 				try
 				{
 					l.Open(filename, true);
+					return true;
 				}
 				catch(IOException ioex)
 				{
