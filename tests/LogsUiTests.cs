@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -14,7 +15,7 @@ namespace galvafen.Tests
     {
         /// <summary>
         /// The log window's view follows the file as the log appends to it: every record written
-        /// after the first read shows, none is skipped.
+        /// after the first read shows, none is skipped; disposing the view stops its reading thread.
         /// </summary>
         [Fact]
         public void LogViewShowsEveryRecordAppendedToTheFile()
@@ -32,10 +33,13 @@ namespace galvafen.Tests
                 PumpUntil(() => list.GetCounter(LogMsgTypes.Trace) == 1);
 
                 Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { LogMsgTypes.Error, LogMsgTypes.Warning, LogMsgTypes.Info, LogMsgTypes.Trace }.Select(list.GetCounter));
+
+                view.Dispose();
+                Assert.False(((Thread)typeof(LogCtrl).GetField("spyLogThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).IsAlive);
             }
             finally
             {
-                view.PathToLogFile = null; // stops the reading thread
+                view.PathToLogFile = null; // stops the reading thread if Dispose left it running
                 view.Dispose();
                 File.Delete(file);
             }

@@ -14,6 +14,8 @@ namespace uarm.Logs.UI
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+                StopLogRead();
             if (disposing && (components != null))
             {
                 components.Dispose();
