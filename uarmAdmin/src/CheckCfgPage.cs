@@ -135,8 +135,8 @@ namespace uarm.Admin
 			{
 				ep1.SetError(tbName, "Поле обязательно для заполнения");
 			}
-			// The current point is also in GatePrmList, so editing an existing point flags its own
-			// unchanged name as a duplicate.
+			// GateCfgDialog enables the name box only for a new point, so the current point is not
+			// in GatePrmList yet.
 			foreach(UarmCfg.GatePrm gp in UarmCfg.GatePrmList)
 				if (gp.Name == tbName.Text)
 				{
