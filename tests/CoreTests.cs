@@ -110,6 +110,23 @@ namespace galvafen.Tests
         });
 
         [Fact]
+        public void DamagedUserTableStopsTheStartAndIsNotOverwritten() => Run(() =>
+        {
+            SeedUsers();
+            UarmStg.Done(null);
+            string file = Path.Combine(UarmCfg.Directories.Common.UsrStg, "usr", "usr.rec");
+            byte[] damaged = File.ReadAllBytes(file);
+            Array.Resize(ref damaged, 200);
+            File.WriteAllBytes(file, damaged);
+
+            UarmStg.Create(UarmCfg.Directories.Common.Bin);
+            Assert.ThrowsAny<Exception>(() => UarmStg.InitInternalStg());
+            Assert.ThrowsAny<Exception>(() => uarmUsr.AddUser(new UserInfo { UserName = "other", FullName = "Другой", Role = UserRole.Administrator }));
+            UarmStg.Done(null);
+            Assert.Equal(damaged, File.ReadAllBytes(file));
+        });
+
+        [Fact]
         public void SoftwareCheckPassesAgainstTheBuiltListAndNamesAChangedFile() => Run(() =>
         {
             SoftwareCheck.Check(false);

@@ -39,8 +39,8 @@ namespace uarm.Stg.File
     }
 
     /// <summary>
-    /// Loads the table and starts the background thread. Errors while loading are only logged, so
-    /// the storage still comes up, possibly empty, rather than failing to start.
+    /// Loads the table and starts the background thread. An error while loading is logged and
+    /// thrown on, and the storage stays uninited, so an empty table never replaces the file.
     /// </summary>
     public override void init() 
     {
@@ -65,6 +65,7 @@ namespace uarm.Stg.File
       }
       catch( Exception ex ) {
         ObvezaLog.PrintArgs( LogMsgTypes.Error, Thread.CurrentThread.Name, "Ошибка загрузки хранилища {0}: {1}", stgDesc.NickName, ex.Message );          
+        throw;
       }
         
       // The buffer is allocated after loading and before bInited is set; SaveData(Stream) reads
