@@ -127,6 +127,21 @@ namespace galvafen.Tests
         });
 
         [Fact]
+        public void IndexFollowsAUserWhoseFullNameIsChanged() => Run(() =>
+        {
+            SeedUsers();
+            Assert.Empty(uarmUsr.Init(false));
+            int byName = UarmStg.Users.CreateIndex("FULLNAME");
+            UserInfo oper = uarmUsr.GetUser("OPER");
+            oper.FullName = "Старший оператор";
+            Assert.True(uarmUsr.UpdUser(oper));
+
+            Assert.Equal(new[] { oper.RecordID.ToString() }, UarmStg.Users.indexfind(byName, new StorageAttributes { ["FULLNAME"] = "Старший оператор" }));
+            Assert.Null(UarmStg.Users.indexfind(byName, new StorageAttributes { ["FULLNAME"] = "Оператор" }));
+            UarmStg.Done(null);
+        });
+
+        [Fact]
         public void SoftwareCheckPassesAgainstTheBuiltListAndNamesAChangedFile() => Run(() =>
         {
             SoftwareCheck.Check(false);

@@ -551,11 +551,13 @@ namespace uarm.Stg.File
         
         int nRecID = oldRec.RecID;
         
+        this.DelIndexes( oldRec );
         // Merges the new attributes over the old ones and then restores the RECID, so a caller
         // cannot renumber a record and break the sorted order that findRec depends on.
         arrRecords[index] = oldRec | attributes;
         
         ((StorageAttributes)arrRecords[index]).RecID = nRecID;
+        this.AddIndexes( (StorageAttributes)arrRecords[index] );
  
         this.SaveData( (Attributes)arrRecords[index], data );
         
@@ -576,9 +578,11 @@ namespace uarm.Stg.File
         
         int nRecID = oldRec.RecID;
         
+        this.DelIndexes( oldRec );
         arrRecords[index] = oldRec | attributes;
         
         ((StorageAttributes)arrRecords[index]).RecID = nRecID;
+        this.AddIndexes( (StorageAttributes)arrRecords[index] );
         
         this.OnChanged( key, 'u' );
       }
